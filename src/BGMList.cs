@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class BGMList : MonoBehaviour
+{
+	/// <summary>
+	/// Clip order is expected to follow the BGMTrack values.
+	/// </summary>
+	public AudioClip[] bgmSet;
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class HatCounter : MonoBehaviour {
+
+	UnityEngine.UI.Text textUI;
+	// Use this for initialization
+	void Awake () {
+		GameObject achObj = GameObject.Find("Achievements");
+		Achievements ac = null;
+		if(achObj != null)
+		{
+			ac = achObj.GetComponent<Achievements>();
+		}
+
+		textUI = GetComponent<UnityEngine.UI.Text>();
+		// The coin count is read only when the Text, the game DB and an Achievements object all
+		// exist.
+		if(textUI != null && SceneMgr.GetGameDB() != null && ac != null)
+		{
+			int cnt = SceneMgr.GetGameDB().getCoinCnt(0);
+		}
+	}
+}
