@@ -185,9 +185,8 @@ public class ClickToTheScene : MonoBehaviour {
 							if(text != null)
 							{
 								if( stageInfo.unlockItemNum > 0 ) {
-									// The collected count is always written as 0 here; only the
-									// total comes from stage info.
-									text.text = 0 + "/" + stageInfo.unlockItemNum;
+									// The player's collected hats over the total from stage info.
+									text.text = SceneMgr.GetCoinCntByType(0) + "/" + stageInfo.unlockItemNum;
 								}
 							}
 						}

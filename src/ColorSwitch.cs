@@ -161,7 +161,7 @@ public class ColorSwitch : MonoBehaviour {
 
 	void OnEnable() {
 		Color color = sprRendComp.color;
-		color = new Color (color.r, color.g, color.b, 1.0f);
+		sprRendComp.color = new Color (color.r, color.g, color.b, 1.0f);
 	}
 	
 	void OnTriggerEnter( Collider collision )
@@ -181,7 +181,7 @@ public class ColorSwitch : MonoBehaviour {
 			}
 			else if( switchMode == SwitchMode.DisableMode ) {
 				Color color = sprRendComp.color;			
-				color = new Color (color.r, color.g, color.b, 0.0f);
+				sprRendComp.color = new Color (color.r, color.g, color.b, 0.0f);
 			}
 			else if( switchMode == SwitchMode.TimerMode ) {
 				// A second touch while running neither restarts the timer nor overwrites the saved

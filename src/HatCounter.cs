@@ -13,11 +13,12 @@ public class HatCounter : MonoBehaviour {
 		}
 
 		textUI = GetComponent<UnityEngine.UI.Text>();
-		// The coin count is read only when the Text, the game DB and an Achievements object all
+		// The coin count is shown only when the Text, the game DB and an Achievements object all
 		// exist.
 		if(textUI != null && SceneMgr.GetGameDB() != null && ac != null)
 		{
 			int cnt = SceneMgr.GetGameDB().getCoinCnt(0);
+			textUI.text = cnt.ToString();
 		}
 	}
 }
