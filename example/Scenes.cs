@@ -557,10 +557,10 @@ public static class GameScenes
 		Add<Trap>(trap);
 		Switch("YellowTimerSwitch", 17, 0.15f, 1, ColorSwitch.SwitchMode.TimerMode);
 		Box("YellowWall", 19, 2, 1, 4, 1);
-		Switch("BlueDisposableSwitch", 22, 0.15f, 2, ColorSwitch.SwitchMode.DisposableMode);
-		Switch("RedDisableSwitch", 24, 0.15f, 0, ColorSwitch.SwitchMode.DisableMode);
+		Switch("RedDisableSwitch", 22, 0.15f, 0, ColorSwitch.SwitchMode.DisableMode);
+		Switch("BlueDisposableSwitch", 24, 0.15f, 2, ColorSwitch.SwitchMode.DisposableMode);
 		Box("BlueWall", 26, 2, 1, 4, 2);
-		Box("ClimbWall", 29, 3.5f, 1, 5, 4);
+		Box("Step", 29, 0.4f, 1, 0.8f, 4);
 
 		GameObject tut = Obj("ComboTutorial");
 		ComboModeTutorial cmt = Add<ComboModeTutorial>(tut);

@@ -211,10 +211,10 @@ public class Gate : MonoBehaviour {
 				Player3D player = SceneMgr.GetPlayerScr();
 				if ( player != null ) {
 					StartCoroutine( ControllerMgr.SetVibration( 0, 0.25f, 0.25f, 0.25f, 0f, 0f ) );
-					// In game mode the player handles the transition. Otherwise the clear menu is
-					// closed and the menu scene is loaded.
+					// In game mode the player's clear menu shows the result and offers the next
+					// level. Otherwise the clear menu is closed and the menu scene is loaded.
 					if(inGameMode)
-						player.GoToNextLevel ( nextLevelName );
+						player.SetClearMenu ( true, nextLevelName, colorClear );
 					else
 					{
 						player.SetClearMenu(false, string.Empty, false);

@@ -427,7 +427,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsNotSerialized || f.IsInitOnly) continue;
+					if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly) continue;
 					if (!f.IsPublic && t.Assembly != engine && f.GetCustomAttribute<SerializeField>() == null) continue;
 					f.SetValue(dst, Remap(f.GetValue(src), map));
 				}

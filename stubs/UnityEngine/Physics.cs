@@ -141,7 +141,8 @@ namespace UnityEngine
 				{
 					Vector3 n = Vector3.zero;
 					n[axis] = -Mathf.Sign(motion[axis]);
-					hits.Add(new ControllerColliderHit { collider = s, moveDirection = motion.normalized, normal = n, controller = this });
+					// The controller sweeps one axis at a time: it was moving along that axis.
+					hits.Add(new ControllerColliderHit { collider = s, moveDirection = -n, normal = n, controller = this });
 					if (axis == 1 && motion.y < 0) isGrounded = true;
 				}
 			}
