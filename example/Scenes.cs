@@ -268,6 +268,7 @@ public static class GameScenes
 	static void MainMenu()
 	{
 		Camera();
+		Add<BGColorSelector>(Obj("Background")).bgColor = new Color(0.1f, 0.1f, 0.25f);
 		Music(BGMSelector.BGMTrack.Track00);
 
 		GameObject menu = Obj("MainMenu");
@@ -376,6 +377,9 @@ public static class GameScenes
 		mgr.achieveList = AchievementTypes(root.transform);
 		ClickToTheScene ctts = Add<ClickToTheScene>(Obj("AchievementsMenu"));
 		ctts.sceneList = new[] { Entry(Btn("Prev", ctts.transform), "MainMenu") };
+		GameObject trophy = Obj("Trophy", 4, 0);
+		Add<MeshRenderer>(trophy);
+		Add<BasicExample.BasicExample>(trophy);
 	}
 
 	// ------------------------------------------------------------------ the player
@@ -571,6 +575,22 @@ public static class GameScenes
 		cmt.color2Btns = new[] { Hint("Color2Hint") };
 		cmt.color3Btns = new[] { Hint("Color3Hint") };
 
+		// Key prompts in the keys the player has bound.
+		GameObject prompt = Obj("JumpPrompt", 13, 2.5f);
+		Add<SpriteRenderer>(prompt).sprite = Spr("KeyCap");
+		ControllerTextMgr ctm = Add<ControllerTextMgr>(WorldText("JumpKey", 0, 0, "▲", prompt.transform).gameObject);
+		ctm.text = ctm.GetComponent<TextMesh>();
+		ctm.middleSprite = Spr("KeyCapMiddle");
+		ctm.bigSprite = Spr("KeyCapBig");
+		GameObject cycle = Obj("ColourKeys", 3, 2.5f);
+		InputUI ui = Add<InputUI>(cycle);
+		ui.spRend = Add<SpriteRenderer>(cycle);
+		ui.text = WorldText("ColourKey", 0, 0, string.Empty, cycle.transform);
+		ui.keyboardTypes = new[] { new InputUITypes { UIText = "Z" }, new InputUITypes { UIText = "V" } };
+		ui.controllerTypes = new[] { new InputUITypes { UIText = "X" }, new InputUITypes { UIText = "RB" } };
+		ui.middleSprite = ctm.middleSprite;
+		ui.bigSprite = ctm.bigSprite;
+
 		GateTo(32, "Stage02");
 	}
 
@@ -686,6 +706,15 @@ public static class GameScenes
 		bossAI.whatIsGround = Mask("ColliderDefault");
 		bossAI.checkDist = 6f;
 		bossAI.moveSpeed = 2f;
+
+		// A block on a path that crushes the player against a wall.
+		CS2.Path crushPath = Add<CS2.Path>(Obj("CrusherPath"));
+		crushPath.paths = new[] { Point("C0", 36, 0.5f), Point("C1", 39, 0.5f) };
+		crushPath.fullDuplexMode = true;
+		FollowPath cfp = Add<FollowPath>(Box("Crusher", 36, 0.5f, 1, 1, 4, null, "Dynamic"));
+		cfp.path = crushPath;
+		cfp.speed = 1.5f;
+		Box("CrushWall", 40.5f, 0.6f, 1, 1.2f, 4);
 
 		GateTo(56, string.Empty, boss);
 	}

@@ -420,6 +420,32 @@ namespace UnityEngine
 			return go;
 		}
 
+		/// <summary>As Unity's serializer leaves a script's serialized fields: strings empty, arrays and
+		/// lists empty, serializable classes made.</summary>
+		internal static void InitSerialized(object obj, int depth)
+		{
+			if (depth > 7) return;
+			for (Type t = obj.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly) continue;
+					if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+					Type ft = f.FieldType;
+					object v = f.GetValue(obj);
+					if (ft == typeof(string)) { if (v == null) f.SetValue(obj, string.Empty); }
+					else if (ft.IsArray) { if (v == null && ft.GetArrayRank() == 1) f.SetValue(obj, Array.CreateInstance(ft.GetElementType(), 0)); }
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) { if (v == null) f.SetValue(obj, Activator.CreateInstance(ft)); }
+					else if (ft.IsClass && !ft.IsAbstract && ft.IsDefined(typeof(SerializableAttribute), false)
+						&& !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+					{
+						if (v == null) { v = Activator.CreateInstance(ft); f.SetValue(obj, v); }
+						InitSerialized(v, depth + 1);
+					}
+				}
+			}
+		}
+
 		static void CopyFields(Object src, Object dst, Dictionary<Object, Object> map)
 		{
 			Assembly engine = typeof(Object).Assembly;

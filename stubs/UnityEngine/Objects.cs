@@ -131,6 +131,7 @@ namespace UnityEngine
 		{
 			Component c = (Component)Activator.CreateInstance(t, true);
 			c.go = this;
+			if (c is MonoBehaviour) Host.InitSerialized(c, 0);
 			components.Add(c);
 			if (c is MonoBehaviour && activeInHierarchy && !asset && !Host.loadingScene) Host.Wake(c);
 			return c;

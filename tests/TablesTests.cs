@@ -1,0 +1,60 @@
+// Job 2: tables, the info pak and texts per language; the CSV reader's rules.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class TablesTests
+{
+	[Fact]
+	public void ThePakGivesChaptersStagesAndTextsInTheChosenLanguage()
+	{
+		Game.Boot();
+		Assert.Equal(2, SceneMgr.infoPak.chapterInfo.Count);
+		Assert.Equal("Ch01", SceneMgr.StageName2ChapterName(Utility.generateHash("Stage02")));
+		Assert.Equal(40f, SceneMgr.GetStageInfo(Utility.generateHash("Stage02")).standardSec);
+
+		SceneMgr.GetGameDB().savData.options.language = (int)SceneMgr.GameLanguage.English;
+		Assert.Equal("VSync On", SceneMgr.GetText(33));
+		SceneMgr.GetGameDB().savData.options.language = (int)SceneMgr.GameLanguage.German;
+		Assert.Equal("VSync an", SceneMgr.GetText(33));
+		Assert.Equal("日本語", SceneMgr.GetLanguageName((int)SystemLanguage.Japanese));
+		Assert.Equal(string.Empty, SceneMgr.GetText(9999));
+		Game.NoErrors();
+	}
+
+	[Fact]
+	public void TheShippedPakIsWhatLoadDBMakesFromTheShippedTables()
+	{
+		Game.Boot();
+		SceneMgr.InfoPak shipped = SceneMgr.infoPak;
+		SceneMgr.infoPak = new SceneMgr.InfoPak();
+		SceneMgr.LoadDB();
+		SceneMgr.InfoPak made = SceneMgr.infoPak;
+		Assert.Equal(shipped.chapterInfo, made.chapterInfo);
+		Assert.Equal(shipped.stageInfo, made.stageInfo);
+		Assert.Equal(shipped.textInfo, made.textInfo);
+		Assert.Equal(shipped.langMap, made.langMap);
+		Assert.True(File.Exists(Path.Combine(Game.SaveDir, "info.bytes")));
+	}
+
+	[Fact]
+	public void TheReaderSplitsOnTabsKeepsQuotedTabsAndQuotesAndDropsTheHeader()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "cs2-csv-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		File.WriteAllText(Path.Combine(dir, "t.txt"), "id\tname\r\n1\t\"a\tb\"\r\n2\t\"say \"\"hi\"\"\"\r\n");
+		string old = Resources.folder;
+		Resources.folder = dir;
+		try
+		{
+			List<List<string>> rows = CSVLoader.ReadEx("t", true);
+			Assert.Equal(2, rows.Count);
+			Assert.Equal(new[] { "1", "a\tb" }, rows[0]);
+			Assert.Equal(new[] { "2", "say \"hi\"" }, rows[1]);
+			Assert.Equal(3, CSVLoader.ReadEx("t", false).Count);
+		}
+		finally { Resources.folder = old; }
+	}
+}
