@@ -197,7 +197,7 @@ public static class GameScenes
 		fonts.fontList = fontList.ToArray();
 
 		CoreValues core = Add<CoreValues>(Keep(Obj("CoreValues")));
-		core.whatIsObjs = Mask("ColliderDefault", "Dynamic");
+		core.whatIsObjs = Mask("ColliderDefault", "Dynamic", "InactiveObject");
 		core.whatIsDynamicObjs = Mask("Dynamic");
 		core.whatIsIgnore = Mask("Player", "Background", "UI", "Bullet");
 		core.ColorSet01 = Palette(0); core.ColorSet02 = Palette(1); core.ColorSet03 = Palette(2);
