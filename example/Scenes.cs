@@ -202,6 +202,8 @@ public static class GameScenes
 		core.whatIsIgnore = Mask("Player", "Background", "UI", "Bullet");
 		core.ColorSet01 = Palette(0); core.ColorSet02 = Palette(1); core.ColorSet03 = Palette(2);
 		core.ColorSet04 = Palette(3); core.ColorSet05 = Palette(4); core.ColorSet06 = Palette(5);
+		// The project's layer collision matrix: bullets pass through each other.
+		Physics.IgnoreLayerCollision(Layer("Bullet"), Layer("Bullet"));
 
 		GameObject fader = Obj("SceneFadeInOut");
 		SceneFadeInOut fade = Add<SceneFadeInOut>(fader);

@@ -103,7 +103,7 @@ namespace UnityEngine
 			List<Collider> solids = new List<Collider>();
 			foreach (Collider c in Physics.LiveColliders())
 			{
-				if (c.isTrigger || c == this) continue;
+				if (c.isTrigger || c == this || Physics.GetIgnoreLayerCollision(gameObject.layer, c.gameObject.layer)) continue;
 				bool own = false;
 				for (Transform t = c.transform; t != null; t = t.parent)
 					if (t == transform) { own = true; break; }
@@ -200,6 +200,16 @@ namespace UnityEngine
 		public const int DefaultRaycastLayers = ~(1 << 2);
 
 		internal static readonly Dictionary<(Collider, Collider), bool> pairs = new Dictionary<(Collider, Collider), bool>();
+		static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
+
+		/// <summary>The layer collision matrix of the project settings.</summary>
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		{
+			if (ignore) { ignoredLayers.Add((layer1, layer2)); ignoredLayers.Add((layer2, layer1)); }
+			else { ignoredLayers.Remove((layer1, layer2)); ignoredLayers.Remove((layer2, layer1)); }
+		}
+
+		public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return ignoredLayers.Contains((layer1, layer2)); }
 
 		internal static List<Collider> LiveColliders()
 		{
@@ -371,7 +381,7 @@ namespace UnityEngine
 				for (int j = i + 1; j < cols.Count; j++)
 				{
 					Collider a = cols[i], b = cols[j];
-					if (a.gameObject == b.gameObject) continue;
+					if (a.gameObject == b.gameObject || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) continue;
 					Rigidbody ra = a.attachedRigidbody, rbb = b.attachedRigidbody;
 					if (ra != null && ra == rbb) continue;
 					bool trigger = a.isTrigger || b.isTrigger;

@@ -1,0 +1,111 @@
+// Job 11: enemies and hazards of the second stage.
+using UnityEngine;
+using Xunit;
+
+public class HazardTests
+{
+	static Player3D P { get { return Game.Player; } }
+
+	static void Aim(Vector3 world)
+	{
+		Camera cam = Camera.main;
+		Vector3 c = cam.transform.position;
+		Host.MoveMouse(((world.x - c.x) / (2f * cam.orthographicSize * cam.aspect) + 0.5f) * Screen.width,
+			((world.y - c.y) / (2f * cam.orthographicSize) + 0.5f) * Screen.height);
+	}
+
+	[Fact]
+	public void ADashThroughTheBossTakesItOutRefillsTheComboBarAndOpensTheGate()
+	{
+		Game.ToStage("Stage02");
+		GameObject boss = GameObject.Find("Boss");
+		Gate gate = Game.Find<Gate>("Gate");
+		Assert.Equal(gate.closed, gate.gateSp.sprite);
+		Game.Place(boss.transform.position.x - 2f, 0.01f);
+		Aim(boss.transform.position + new Vector3(0, 0.5f, 0));
+		Game.Tap(KeyCode.E);
+		Game.Tap(KeyCode.E);
+		Assert.Equal(60, P.currentComboGauge);
+		Game.Frames(20);
+		Assert.False(boss.activeSelf);
+		Assert.False(P.IsDead());
+		Assert.Equal(100, P.currentComboGauge);
+		Assert.Equal(2f, P.comboBar.transform.localScale.x, 3);
+		Game.Frames(2);
+		Assert.Equal(gate.opned, gate.gateSp.sprite);
+		Game.NoErrors();
+	}
+
+	[Fact]
+	public void PlatformsFollowTheirPathsBackAndForthOrRoundAgain()
+	{
+		Game.ToStage("Stage02");
+		Transform plat = GameObject.Find("MovingPlatform").transform;
+		Transform monster = GameObject.Find("Monster").transform;
+		float maxX = 0f, minX = 99f, monsterMaxY = 0f;
+		bool monsterBack = false;
+		for (int i = 0; i < 400; i++)
+		{
+			Game.Frames(1);
+			maxX = Mathf.Max(maxX, plat.position.x);
+			minX = Mathf.Min(minX, plat.position.x);
+			monsterMaxY = Mathf.Max(monsterMaxY, monster.position.y);
+			if (monsterMaxY > 3.9f && monster.position.y < 2.1f && monster.position.x < 12.1f) monsterBack = true;
+		}
+		Assert.Equal(8f, maxX, 1);
+		Assert.Equal(4f, minX, 1);
+		Assert.True(monsterBack);
+	}
+
+	[Fact]
+	public void AHitBossHoldsStillAndEnemiesAndCannonsKillOnContact()
+	{
+		Game.ToStage("Stage02");
+		GameObject boss = GameObject.Find("Boss");
+		boss.GetComponent<EnemyObj>().life = 200;
+		boss.GetComponent<EnemyObj>().Reaction(100);
+		Assert.True(boss.activeSelf);
+		float x = boss.transform.position.x;
+		Game.Frames(60);
+		Assert.Equal(x, boss.transform.position.x, 3);
+		Game.Frames(120);
+		Assert.NotEqual(x, boss.transform.position.x);
+
+		boss.SetActive(false);
+		Game.Frames(150);
+		Assert.NotEmpty(Object.FindObjectsOfType(typeof(CannonBall)));
+		Game.Place(GameObject.Find("Monster").transform.position.x, 1.6f);
+		Game.Frames(2);
+		Assert.True(P.IsDead());
+	}
+
+	[Fact]
+	public void ACrumblingFloorFallsSlowlyAndASeparatorDropsItsBlocks()
+	{
+		Game.ToStage("Stage02");
+		GameObject.Find("Boss").SetActive(false);
+		Game.Place(24f, 1.71f);
+		Game.Frames(12);
+		Assert.True(Time.timeScale < 0.1f);
+		Assert.Equal(GameObject.Find("CrumblingFloor").transform, P.transform.parent);
+		Game.WaitFor(() => GameObject.Find("CrumblingFloor") == null, 600);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Null(P.transform.parent);
+
+		Game.Place(30f, 0.01f);
+		Game.Frames(3);
+		Assert.True(GameObject.Find("Separator") == null);
+		GameObject debris = GameObject.Find("Debris0");
+		Assert.Null(debris.transform.parent);
+		Game.WaitFor(() => GameObject.Find("Debris0") == null, 300);
+
+		Game.Place(26f, 0.01f);
+		Host.PressKey(KeyCode.D);
+		Game.Frames(20);
+		Host.ReleaseKey(KeyCode.D);
+		Animator plants = Game.Find<Animator>("Plants");
+		Assert.True(plants.enabled);
+		Assert.Equal(1, plants.GetInteger("AnimID"));
+		Game.NoErrors();
+	}
+}
