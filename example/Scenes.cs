@@ -343,8 +343,8 @@ public static class GameScenes
 		List<ClickToTheSceneTypes> list = new List<ClickToTheSceneTypes>();
 		foreach (SceneMgr.ChapterInfo ch in SceneMgr.infoPak.chapterInfo)
 			list.Add(Entry(Btn(ch.chapterName, menu.transform), ch.chapterName));
-		list.Add(Entry(Btn("Back", menu.transform), "MainMenu"));
 		ctts.sceneList = list.ToArray();
+		Btn("Back", menu.transform, () => ctts.GoToTheMenuWithDestroy("MainMenu"));
 		MenuFloor();
 	}
 
@@ -388,6 +388,10 @@ public static class GameScenes
 
 	static void StageLoading()
 	{
+		// Only one player runs: a set kept from an earlier visit is let go.
+		GameObject kept = GameObject.Find("DontDestroyList");
+		if (kept != null) kept.GetComponent<DontDestroyList>().ReleaseDestroyList();
+
 		GameObject canvas = Obj("Canvas");
 		Add<Canvas>(canvas);
 		Add<FindCameraForCanvas>(canvas);

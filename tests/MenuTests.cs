@@ -97,6 +97,26 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void LeavingAStageForTheChapterAndComingBackKeepsOnePlayer()
+	{
+		Game.ToStage01();
+		Game.Tap(KeyCode.Escape);
+		Game.Click("Back to Chapter");
+		Game.WaitScene("Ch01");
+		Assert.True(Game.Player.isGroundedBySelf());
+		Game.Click("Stage01");
+		Game.WaitScene("Stage01");
+		Assert.Single(Object.FindObjectsOfType(typeof(Player3D)));
+		Game.Tap(KeyCode.Escape);
+		Game.Click("Back to Chapter");
+		Game.WaitScene("Ch01");
+		Game.Click("Back");
+		Game.WaitScene("ChSelMenu");
+		Assert.Empty(Object.FindObjectsOfType(typeof(Player3D)));
+		Game.NoErrors();
+	}
+
+	[Fact]
 	public void ASecondLoadDuringAFadeIsIgnored()
 	{
 		Game.ToMenu();

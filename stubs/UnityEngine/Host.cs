@@ -206,12 +206,12 @@ namespace UnityEngine
 					if (!go.destroyed && go.transform.parent == null && !go.keep) DestroyNow(go);
 				sceneName = name;
 				sceneIndex = buildOrder.IndexOf(name);
-				int first = objects.Count;
+				HashSet<GameObject> before = new HashSet<GameObject>(objects);
 				loadingScene = true;
 				try { build(); }
 				catch (Exception e) { Report(e); }
 				finally { loadingScene = false; }
-				List<GameObject> made = objects.GetRange(first, objects.Count - first);
+				List<GameObject> made = objects.FindAll(o => !before.Contains(o));
 				foreach (GameObject go in made) WakeObject(go);
 				foreach (GameObject go in LiveObjects())
 				{
