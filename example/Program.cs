@@ -99,12 +99,19 @@ public static class Program
 
 	static void Click(string name, System.IO.TextWriter o)
 	{
-		GameObject go = GameObject.Find(name);
-		Button b = go == null ? null : go.GetComponent<Button>();
+		Button b = FindButton(name);
 		if (b == null) { o.WriteLine("no active button named " + name); return; }
 		if (!b.interactable) { o.WriteLine(name + " is locked"); return; }
 		b.onClick.Invoke();
 		Frames(1, o);
+	}
+
+	/// <summary>The active button of that name (other objects may share it).</summary>
+	public static Button FindButton(string name)
+	{
+		foreach (Button b in (Button[])UnityEngine.Object.FindObjectsOfType(typeof(Button)))
+			if (b.name == name) return b;
+		return null;
 	}
 
 	static string ColorName(Color c)

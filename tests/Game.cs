@@ -66,9 +66,9 @@ public static class Game
 
 	public static Button Button(string name)
 	{
-		GameObject go = GameObject.Find(name);
-		Assert.True(go != null, "no active " + name + " in " + Scene);
-		return go.GetComponent<Button>();
+		Button b = Program.FindButton(name);
+		Assert.True(b != null, "no active button " + name + " in " + Scene);
+		return b;
 	}
 
 	public static void Click(string name)
