@@ -115,6 +115,15 @@ public static class Game
 		Frames(1);
 	}
 
+	/// <summary>Puts the mouse over a point of the world.</summary>
+	public static void Aim(Vector3 world)
+	{
+		Camera cam = Camera.main;
+		Vector3 c = cam.transform.position;
+		Host.MoveMouse(((world.x - c.x) / (2f * cam.orthographicSize * cam.aspect) + 0.5f) * Screen.width,
+			((world.y - c.y) / (2f * cam.orthographicSize) + 0.5f) * Screen.height);
+	}
+
 	public static T Find<T>(string name) where T : Component
 	{
 		GameObject go = GameObject.Find(name);

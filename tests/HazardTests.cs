@@ -6,13 +6,6 @@ public class HazardTests
 {
 	static Player3D P { get { return Game.Player; } }
 
-	static void Aim(Vector3 world)
-	{
-		Camera cam = Camera.main;
-		Vector3 c = cam.transform.position;
-		Host.MoveMouse(((world.x - c.x) / (2f * cam.orthographicSize * cam.aspect) + 0.5f) * Screen.width,
-			((world.y - c.y) / (2f * cam.orthographicSize) + 0.5f) * Screen.height);
-	}
 
 	[Fact]
 	public void ADashThroughTheBossTakesItOutRefillsTheComboBarAndOpensTheGate()
@@ -22,7 +15,7 @@ public class HazardTests
 		Gate gate = Game.Find<Gate>("Gate");
 		Assert.Equal(gate.closed, gate.gateSp.sprite);
 		Game.Place(boss.transform.position.x - 2f, 0.01f);
-		Aim(boss.transform.position + new Vector3(0, 0.5f, 0));
+		Game.Aim(boss.transform.position + new Vector3(0, 0.5f, 0));
 		Game.Tap(KeyCode.E);
 		Game.Tap(KeyCode.E);
 		Assert.Equal(60, P.currentComboGauge);

@@ -6,14 +6,6 @@ public class PlayTests
 {
 	static Player3D P { get { return Game.Player; } }
 
-	static void Aim(Vector3 world)
-	{
-		Camera cam = Camera.main;
-		Vector3 c = cam.transform.position;
-		float sx = ((world.x - c.x) / (2f * cam.orthographicSize * cam.aspect) + 0.5f) * Screen.width;
-		float sy = ((world.y - c.y) / (2f * cam.orthographicSize) + 0.5f) * Screen.height;
-		Host.MoveMouse(sx, sy);
-	}
 
 	[Fact]
 	public void RunJumpPauseRestartAndDieOnATrap()
@@ -90,7 +82,7 @@ public class PlayTests
 	public void ADashCostsComboGaugeAndIsRefusedWhenTheGaugeOrChargesRunOut()
 	{
 		Game.ToStage01();
-		Aim(P.transform.position + new Vector3(3, 0.5f, 0));
+		Game.Aim(P.transform.position + new Vector3(3, 0.5f, 0));
 		Game.Tap(KeyCode.E);
 		Assert.True(P.IsDashMode());
 		Assert.Equal(100, P.currentComboGauge);
