@@ -72,8 +72,24 @@ namespace UnityEngine
 		public static bool GetMouseButton(int b) { return GetKey(KeyCode.Mouse0 + b); }
 		public static bool GetMouseButtonDown(int b) { return GetKeyDown(KeyCode.Mouse0 + b); }
 
-		/// <summary>No virtual buttons are set up in this project.</summary>
-		public static bool GetButtonDown(string buttonName) { return false; }
+		/// <summary>Unity's default virtual buttons of the input settings.</summary>
+		static readonly Dictionary<string, KeyCode[]> buttons = new Dictionary<string, KeyCode[]> {
+			{ "Fire1", new[] { KeyCode.LeftControl, KeyCode.Mouse0 } },
+			{ "Fire2", new[] { KeyCode.LeftAlt, KeyCode.Mouse1 } },
+			{ "Fire3", new[] { KeyCode.LeftShift, KeyCode.Mouse2 } },
+			{ "Jump", new[] { KeyCode.Space } },
+			{ "Submit", new[] { KeyCode.Return, KeyCode.KeypadEnter, KeyCode.Space } },
+			{ "Cancel", new[] { KeyCode.Escape } },
+		};
+
+		public static bool GetButtonDown(string buttonName)
+		{
+			KeyCode[] keys;
+			if (!buttons.TryGetValue(buttonName, out keys)) throw new ArgumentException("Input Button " + buttonName + " is not setup.");
+			foreach (KeyCode k in keys)
+				if (GetKeyDown(k)) return true;
+			return false;
+		}
 
 		/// <summary>One entry a pad slot; an empty name is an empty slot.</summary>
 		public static string[] GetJoystickNames()
