@@ -505,6 +505,15 @@ public static class GameScenes
 		return sp;
 	}
 
+	/// <summary>A flickering text of the table, in the in-game font.</summary>
+	static void TableHint(int textID)
+	{
+		InGameText t = Add<InGameText>(WorldText("Hint", 2, 3, string.Empty).gameObject);
+		t.textID = textID;
+		t.alphaRange = new Vector2(0.7f, 1f);
+		t.delayRange = new Vector2(0.05f, 0.2f);
+	}
+
 	static ColorSwitch Switch(string name, float x, float y, int colorIndex, ColorSwitch.SwitchMode mode)
 	{
 		GameObject go = Obj(name, x, y);
@@ -550,7 +559,7 @@ public static class GameScenes
 	{
 		StartPoint sp = Start(0, 1);
 		Ground(-4, 34);
-		WorldText("Hint", 2, 3, string.Empty).gameObject.AddComponent<InGameText>().textID = 1;
+		TableHint(1);
 		Switch("RedSwitch", 3, 0.15f, 0, ColorSwitch.SwitchMode.NormalMode);
 		Box("RedWall", 6, 2, 1, 4, 0);
 		Box("BluePlatform", 9, 1.5f, 2, 0.4f, 2);
@@ -606,7 +615,7 @@ public static class GameScenes
 	{
 		Start(0, 1);
 		Ground(-4, 60);
-		WorldText("Hint", 2, 3, string.Empty).gameObject.AddComponent<InGameText>().textID = 2;
+		TableHint(2);
 
 		// A platform on a path that goes back and forth.
 		CS2.Path path = Add<CS2.Path>(Obj("Path"));

@@ -25,6 +25,28 @@ public class TablesTests
 	}
 
 	[Fact]
+	public void GameAndUITextsTakeTheLanguagesTextFontAndSpacing()
+	{
+		Game.ToMenu();
+		SceneMgr.GetGameDB().savData.options.language = (int)SceneMgr.GameLanguage.Japanese;
+		SceneMgr.SetStageName("Stage01");
+		SceneMgr.LoadLevel("StageLoading");
+		Game.WaitScene("Stage01");
+		TextMesh hint = Game.Find<TextMesh>("Hint");
+		Assert.Equal("スイッチを踏んで色を変えよう", hint.text);
+		Assert.Equal("Game Japanese", hint.font.name);
+		Game.Frames(30);
+		Assert.InRange(hint.GetComponent<Renderer>().material.color.a, 0.7f, 1f);
+
+		SceneMgr.LoadLevel("Achievements");
+		Game.WaitScene("Achievements");
+		UnityEngine.UI.Text title = GameObject.Find("start").transform.Find("Title").GetComponent<UnityEngine.UI.Text>();
+		Assert.Equal("はじめの一歩", title.text);
+		Assert.Equal("UI Japanese", title.font.name);
+		Assert.Equal(1.2f, title.lineSpacing);
+	}
+
+	[Fact]
 	public void TheShippedPakIsWhatLoadDBMakesFromTheShippedTables()
 	{
 		Game.Boot();
