@@ -29,8 +29,12 @@ public static class Game
 			else if (f.FieldType == typeof(string) && f.Name != "infoFileName") f.SetValue(null, string.Empty);
 			else if (!f.FieldType.IsValueType && f.FieldType != typeof(string)) f.SetValue(null, null);
 		}
+		// The tests read English texts and the default keys of an English keyboard.
+		Environment.SetEnvironmentVariable("LANG", "en_US.UTF-8");
+		System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
 		if (!keepSave)
 		{
+			if (SaveDir != null && Directory.Exists(SaveDir)) Directory.Delete(SaveDir, true);
 			SaveDir = Path.Combine(Path.GetTempPath(), "cs2-tests", Guid.NewGuid().ToString("N"));
 			Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", SaveDir);
 			Steamworks.SteamUserStats.ResetAllStats();
