@@ -185,8 +185,6 @@ namespace InControl
 			get { return lastUsed ?? (devices.Count > 0 ? devices[0] : none); }
 		}
 
-		public static IList<InputDevice> Devices { get { return devices.AsReadOnly(); } }
-
 		/// <summary>A device of the same name replaces the one attached before.</summary>
 		public static void AttachDevice(InputDevice device)
 		{
@@ -307,8 +305,6 @@ namespace InControl
 		{
 			if (!bindings.Contains(b)) bindings.Add(b);
 		}
-
-		public IList<BindingSource> Bindings { get { return bindings.AsReadOnly(); } }
 
 		public float Value
 		{

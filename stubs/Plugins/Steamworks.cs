@@ -31,8 +31,6 @@ namespace Steamworks
 		static readonly HashSet<string> achievements = new HashSet<string>();
 		static readonly Dictionary<string, int> leaderboards = new Dictionary<string, int>();
 
-		public static int StoreCount { get; private set; }
-
 		public static bool SetAchievement(string name)
 		{
 			if (!SteamManager.Initialized) return false;
@@ -48,9 +46,7 @@ namespace Steamworks
 
 		public static bool StoreStats()
 		{
-			if (!SteamManager.Initialized) return false;
-			StoreCount++;
-			return true;
+			return SteamManager.Initialized;
 		}
 
 		/// <summary>Keeps the lowest score a leaderboard has been given.</summary>
@@ -72,7 +68,6 @@ namespace Steamworks
 		{
 			achievements.Clear();
 			leaderboards.Clear();
-			StoreCount = 0;
 		}
 	}
 }

@@ -30,16 +30,13 @@ namespace XInputDotNetPure
 		}
 
 		readonly bool isConnected;
-		readonly uint packetNumber;
 
 		public GamePadState(bool isConnected, RawState rawState)
 		{
 			this.isConnected = isConnected;
-			packetNumber = rawState.dwPacketNumber;
 		}
 
 		public bool IsConnected { get { return isConnected; } }
-		public uint PacketNumber { get { return packetNumber; } }
 	}
 
 	/// <summary>The native bridge, as a device stand-in.</summary>

@@ -37,8 +37,6 @@ namespace UnityEngine
 			scenes[name] = build;
 		}
 
-		public static IList<string> BuildOrder { get { return buildOrder; } }
-
 		internal static void RequestLoad(string name) { pendingScene = name; }
 
 		internal static void RequestLoad(int index)
@@ -93,8 +91,6 @@ namespace UnityEngine
 		public static void PressKey(KeyCode key) { Input.Press(key); }
 		public static void ReleaseKey(KeyCode key) { Input.Release(key); }
 		public static void MoveMouse(float x, float y) { Input.mousePosition = new Vector3(x, y, 0); }
-		public static void PressMouse(int button) { Input.PressMouse(button); }
-		public static void ReleaseMouse(int button) { Input.ReleaseMouse(button); }
 
 		/// <summary>Pads by slot (0 to 3); a null name unplugs the slot.</summary>
 		public static readonly string[] Pads = new string[4];

@@ -154,8 +154,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public void SendMessage(string method) { Host.Send(this, method); }
-
 		/// <summary>Active objects by name.</summary>
 		public static GameObject Find(string name)
 		{
@@ -176,7 +174,6 @@ namespace UnityEngine
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 		public Component GetComponent(Type t) { return go.GetComponent(t); }
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-		public void SendMessage(string method) { go.SendMessage(method); }
 	}
 
 	public class Behaviour : Component
@@ -194,7 +191,6 @@ namespace UnityEngine
 					Host.Send(mb, value ? "OnEnable" : "OnDisable");
 			}
 		}
-		public bool isActiveAndEnabled { get { return m_Enabled && go.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -329,7 +325,6 @@ namespace UnityEngine
 	public class RectTransform : Transform
 	{
 		public Vector2 anchoredPosition;
-		public Vector2 sizeDelta;
 	}
 
 	public sealed class Coroutine

@@ -75,8 +75,6 @@ namespace UnityEngine
 		public Collider collider { get; internal set; }
 		public GameObject gameObject { get { return collider.gameObject; } }
 		public Vector3 moveDirection { get; internal set; }
-		public Vector3 normal { get; internal set; }
-		public CharacterController controller { get; internal set; }
 	}
 
 	public class CharacterController : Collider
@@ -142,15 +140,13 @@ namespace UnityEngine
 					Vector3 n = Vector3.zero;
 					n[axis] = -Mathf.Sign(motion[axis]);
 					// The controller sweeps one axis at a time: it was moving along that axis.
-					hits.Add(new ControllerColliderHit { collider = s, moveDirection = -n, normal = n, controller = this });
+					hits.Add(new ControllerColliderHit { collider = s, moveDirection = -n });
 					if (axis == 1 && motion.y < 0) isGrounded = true;
 				}
 			}
 			foreach (ControllerColliderHit h in hits) Host.Send(gameObject, "OnControllerColliderHit", h);
 		}
 	}
-
-	public enum ForceMode { Force, Impulse, VelocityChange, Acceleration }
 
 	public class Rigidbody : Component
 	{
@@ -166,7 +162,6 @@ namespace UnityEngine
 		public void MovePosition(Vector3 position) { transform.position = position; }
 		public void Sleep() { sleeping = true; }
 		public void WakeUp() { sleeping = false; }
-		public bool IsSleeping() { return sleeping; }
 
 		internal void Integrate(float dt)
 		{
@@ -182,7 +177,6 @@ namespace UnityEngine
 	{
 		public Collider collider { get; internal set; }
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
 	}
 
 	public struct RaycastHit
@@ -300,12 +294,6 @@ namespace UnityEngine
 			foreach (RaycastHit h in RaycastAll(origin, direction, maxDistance, layerMask))
 				if (!found || h.distance < hitInfo.distance) { hitInfo = h; found = true; }
 			return found;
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit hit;
-			return Raycast(origin, direction, out hit, maxDistance, layerMask);
 		}
 
 		static float SqrDistance(Bounds b, Vector3 p)

@@ -89,7 +89,6 @@ namespace UnityEngine
 	{
 		public Color backgroundColor = Color.black;
 		public float orthographicSize = 5f;
-		public bool orthographic = true;
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
 		/// <summary>The enabled camera tagged MainCamera.</summary>
@@ -184,7 +183,6 @@ namespace UnityEngine
 		public void SetInteger(string n, int v) { ints[n] = v; }
 		public int GetInteger(string n) { int v; return ints.TryGetValue(n, out v) ? v : 0; }
 		public void SetBool(string n, bool v) { bools[n] = v; }
-		public bool GetBool(string n) { bool v; return bools.TryGetValue(n, out v) && v; }
 
 		AnimatorState Selected()
 		{

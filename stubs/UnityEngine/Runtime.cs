@@ -46,8 +46,6 @@ namespace UnityEngine
 
 		internal static void Press(KeyCode k) { if (held.Add(k)) pendingDown.Add(k); }
 		internal static void Release(KeyCode k) { if (held.Remove(k)) pendingUp.Add(k); }
-		internal static void PressMouse(int b) { Press(KeyCode.Mouse0 + b); }
-		internal static void ReleaseMouse(int b) { Release(KeyCode.Mouse0 + b); }
 
 		internal static void BeginFrame()
 		{
@@ -69,7 +67,6 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
 		public static bool GetKeyUp(KeyCode k) { return up.Contains(k); }
 		public static bool anyKeyDown { get { return down.Count > 0; } }
-		public static bool GetMouseButton(int b) { return GetKey(KeyCode.Mouse0 + b); }
 		public static bool GetMouseButtonDown(int b) { return GetKeyDown(KeyCode.Mouse0 + b); }
 
 		/// <summary>Unity's default virtual buttons of the input settings.</summary>
@@ -127,11 +124,6 @@ namespace UnityEngine
 		public static int width = 1280;
 		public static int height = 720;
 		public static bool fullScreen = false;
-
-		public static void SetResolution(int w, int h, bool full)
-		{
-			width = w; height = h; fullScreen = full;
-		}
 	}
 
 	public static class QualitySettings
