@@ -70,6 +70,14 @@ public static class GameScenes
 		return go;
 	}
 
+	static SphereCollider SphereTrigger(GameObject go, float radius)
+	{
+		SphereCollider sc = Add<SphereCollider>(go);
+		sc.radius = radius;
+		sc.isTrigger = true;
+		return sc;
+	}
+
 	static BoxCollider Trigger(GameObject go, float w, float h)
 	{
 		BoxCollider col = Add<BoxCollider>(go);
@@ -150,9 +158,7 @@ public static class GameScenes
 		{
 			go.layer = Layer("Bullet");
 			Add<SpriteRenderer>(go).sprite = Spr("CannonBall", 0.4f, 0.4f);
-			SphereCollider sc = Add<SphereCollider>(go);
-			sc.radius = 0.2f;
-			sc.isTrigger = true;
+			SphereTrigger(go, 0.2f);
 			Rigidbody rb = Add<Rigidbody>(go);
 			rb.isKinematic = true;
 			rb.useGravity = false;
@@ -519,9 +525,7 @@ public static class GameScenes
 		GameObject go = Obj(name, x, y);
 		go.layer = Layer("UI");
 		Add<SpriteRenderer>(go).sprite = Spr(name, 0.8f, 0.3f);
-		SphereCollider sc = Add<SphereCollider>(go);
-		sc.radius = 0.4f;
-		sc.isTrigger = true;
+		SphereCollider sc = SphereTrigger(go, 0.4f);
 		ColorSwitch cs = Add<ColorSwitch>(go);
 		cs.colorIndex = colorIndex;
 		cs.switchMode = mode;
