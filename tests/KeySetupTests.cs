@@ -71,6 +71,20 @@ public class KeySetupTests
 	}
 
 	[Fact]
+	public void TheKeyThatOpensTheWaitIsNotCaptured()
+	{
+		Game.ToMenu();
+		Game.Click("Key Setup");
+		UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(Game.Button("Left").gameObject);
+		Game.Tap(KeyCode.Return);
+		Assert.Equal("A", KeyLabel("Left").text);
+		Assert.True(GameObject.Find("WaitingPanel") != null);
+		Game.Tap(KeyCode.J);
+		Assert.Equal("J", KeyLabel("Left").text);
+		Assert.True(GameObject.Find("WaitingPanel") == null);
+	}
+
+	[Fact]
 	public void AKeyWithNoInControlNameIsRefused()
 	{
 		Game.ToMenu();

@@ -53,9 +53,9 @@ namespace UnityEngine
 			up = new HashSet<KeyCode>(pendingUp);
 			pendingDown.Clear();
 			pendingUp.Clear();
-			foreach (KeyCode k in up) suppressed.Remove(k);
+			// A key held through ResetInputAxes gives no key-up when let go; from then on it counts again.
+			up.RemoveWhere(k => suppressed.Remove(k));
 			down.ExceptWith(suppressed);
-			up.RemoveWhere(k => suppressed.Contains(k));
 		}
 
 		internal static void Clear()
