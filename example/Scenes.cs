@@ -394,10 +394,8 @@ public static class GameScenes
 
 	static void StageLoading()
 	{
-		// Only one player runs: a set kept from an earlier visit is let go.
-		GameObject kept = GameObject.Find("DontDestroyList");
-		if (kept != null) kept.GetComponent<DontDestroyList>().ReleaseDestroyList();
-
+		// Wakes first, so that a set kept from an earlier visit is gone before the canvas looks for a camera.
+		DontDestroyList keep = Add<DontDestroyList>(Obj("DontDestroyList"));
 		GameObject canvas = Obj("Canvas");
 		Add<Canvas>(canvas);
 		Add<FindCameraForCanvas>(canvas);
@@ -493,7 +491,7 @@ public static class GameScenes
 		p.stageMenu = Menu("StagePopup", "Cancel");
 		p.inGameUIList = new[] { p.dashBar.gameObject, p.comboBar.gameObject };
 
-		Add<DontDestroyList>(Obj("DontDestroyList")).objList = new[] { player, cam, canvas };
+		keep.objList = new[] { player, cam, canvas };
 	}
 
 	// ------------------------------------------------------------------ stages

@@ -107,6 +107,9 @@ public class MenuTests
 		Game.Click("Stage01");
 		Game.WaitScene("Stage01");
 		Assert.Single(Object.FindObjectsOfType(typeof(Player3D)));
+		Assert.Single(Object.FindObjectsOfType(typeof(Camera)));
+		DontDestroyList kept = Game.Find<DontDestroyList>("DontDestroyList");
+		Assert.True(kept.objList[2].GetComponent<Canvas>().worldCamera == Camera.main);
 		Game.Tap(KeyCode.Escape);
 		Game.Click("Back to Chapter");
 		Game.WaitScene("Ch01");

@@ -54,6 +54,21 @@ public class PlayTests
 	}
 
 	[Fact]
+	public void ARestartAfterRidingAMovingPlatformKeepsThePlayer()
+	{
+		Game.ToStage("Stage02");
+		Game.Place(4f, 2f);
+		Game.WaitFor(() => P.transform.parent != null, 60);
+		Game.Tap(KeyCode.R);
+		Game.WaitFor(() => SceneMgr.IsFading());
+		Game.WaitScene("Stage02");
+		Game.Frames(5);
+		Assert.True(P != null && P.gameObject.activeInHierarchy);
+		Assert.Equal(0f, P.transform.position.x, 2);
+		Game.NoErrors();
+	}
+
+	[Fact]
 	public void TheDoubleJumpComesOnceAndAWallJumpGivesItBack()
 	{
 		Game.ToStage01();

@@ -293,7 +293,7 @@ namespace UnityEngine
 			c.destroyed = true;
 		}
 
-		static void DestroyNow(GameObject go)
+		internal static void DestroyNow(GameObject go)
 		{
 			if (go.destroyed) return;
 			foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);

@@ -42,6 +42,12 @@ namespace UnityEngine
 			Host.destroyQueue.Add(obj);
 		}
 
+		/// <summary>Destroys a game object and its children at once.</summary>
+		public static void DestroyImmediate(Object obj)
+		{
+			if (!IsNull(obj)) Host.DestroyNow(ToGameObject(obj));
+		}
+
 		public static void DontDestroyOnLoad(Object obj)
 		{
 			GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
@@ -61,7 +67,7 @@ namespace UnityEngine
 		static GameObject ToGameObject(Object o)
 		{
 			GameObject go = o as GameObject;
-			if (go == null) throw new ArgumentException("Instantiate takes a GameObject here");
+			if (go == null) throw new ArgumentException("only a GameObject is taken here");
 			return go;
 		}
 
