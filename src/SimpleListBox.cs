@@ -173,6 +173,39 @@ public class SimpleListBox : MonoBehaviour {
 		}
 		
 		SetText(listIndex);
+		ApplyPreset();
+	}
+
+	/// <summary>
+	/// A preset's choice goes into its option of the save, is applied as GameDB applies it at
+	/// load, and is saved.
+	/// </summary>
+	void ApplyPreset()
+	{
+		GameDB.optionData options = gameDB.savData.options;
+		if (listPreset == preset.language) {
+			options.language = listIndex;
+			// The vsync labels are texts of the language.
+			foreach (SimpleListBox box in (SimpleListBox[])FindObjectsOfType(typeof(SimpleListBox))) {
+				if (box.listPreset == preset.vsync) {
+					box.SetText();
+					box.SetID(box.GetID());
+				}
+			}
+		} else if (listPreset == preset.resolution) {
+			options.resolution = listIndex;
+			Screen.SetResolution(Screen.resolutions[listIndex].width, Screen.resolutions[listIndex].height, Screen.fullScreen);
+		} else if (listPreset == preset.vsync) {
+			options.vsync = listIndex;
+			QualitySettings.vSyncCount = listIndex;
+		} else if (listPreset == preset.colorSet) {
+			// Saving applies the colour set (GameDB.ResetSystem).
+			options.colorSetID = listIndex;
+		} else {
+			return;
+		}
+		gameDB.save();
+		gameDB.flush();
 	}
 	void SetText(int idx)
 	{

@@ -29,12 +29,41 @@ public class OptionPickerTests
 		Game.Frames(10);
 		Assert.Equal(2, vsync.GetID());
 		Assert.Equal("VSync Half", vsync.uiText.text);
+		Assert.Equal(2, QualitySettings.vSyncCount);
 		Host.ReleaseKey(KeyCode.D);
 		Game.Frames(1);
 		Game.Tap(KeyCode.D);
 		Assert.Equal(0, vsync.GetID());
 		Game.Tap(KeyCode.A);
 		Assert.Equal(2, vsync.GetID());
+		Game.NoErrors();
+	}
+
+	static void Step(string picker, KeyCode key)
+	{
+		EventSystem.current.SetSelectedGameObject(GameObject.Find(picker));
+		Game.Tap(key);
+	}
+
+	[Fact]
+	public void AStepIsAppliedAndSaved()
+	{
+		Game.ToMenu();
+		Step("Language", KeyCode.D);
+		Step("Resolution", KeyCode.D);
+		Step("Colour Set", KeyCode.A);
+		Assert.Equal("VSync activée", Game.Find<SimpleListBox>("VSync").uiText.text);
+		Assert.Equal("Marchez sur un interrupteur pour changer la couleur", SceneMgr.GetText(1));
+		Assert.Equal(new[] { 1600, 900 }, new[] { Screen.width, Screen.height });
+		Assert.Equal(5, CoreValues.GetColorSetID());
+
+		CoreValues.SetColorSetID(0);
+		Game.Boot(keepSave: true);
+		Game.WaitScene("MainMenu");
+		GameDB.optionData saved = SceneMgr.GetGameDB().savData.options;
+		Assert.Equal(new[] { 1, 5 }, new[] { saved.language, saved.colorSetID });
+		Assert.Equal(5, CoreValues.GetColorSetID());
+		Assert.Equal("Français", Game.Find<SimpleListBox>("Language").uiText.text);
 		Game.NoErrors();
 	}
 

@@ -82,6 +82,8 @@ namespace UnityEngine
 			Time.time = Time.unscaledTime = 0f;
 			fixedAccum = 0f;
 			Input.Clear();
+			Screen.Reset();
+			QualitySettings.vSyncCount = 1;
 			Physics.pairs.Clear();
 			EventSystems.EventSystem.current = null;
 		}

@@ -120,10 +120,29 @@ namespace UnityEngine
 			new Resolution { width = 1920, height = 1080, refreshRate = 60 },
 		};
 		public static Resolution[] resolutions { get { return (Resolution[])modes.Clone(); } }
-		public static Resolution currentResolution { get { return modes[modes.Length - 1]; } }
-		public static int width = 1280;
-		public static int height = 720;
-		public static bool fullScreen = false;
+		public static Resolution currentResolution { get; private set; }
+		public static int width { get; private set; }
+		public static int height { get; private set; }
+		public static bool fullScreen;
+
+		static Screen() { Reset(); }
+
+		/// <summary>The display as a program finds it when it starts.</summary>
+		internal static void Reset()
+		{
+			currentResolution = modes[modes.Length - 1];
+			width = 1280;
+			height = 720;
+			fullScreen = false;
+		}
+
+		public static void SetResolution(int w, int h, bool full)
+		{
+			width = w;
+			height = h;
+			fullScreen = full;
+			currentResolution = new Resolution { width = w, height = h, refreshRate = currentResolution.refreshRate };
+		}
 	}
 
 	public static class QualitySettings
