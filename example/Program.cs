@@ -124,6 +124,17 @@ public static class Program
 		return c.ToString();
 	}
 
+	/// <summary>Under a one-shot animation that has played to its end (the achievement popup), off screen.</summary>
+	static bool PlayedOut(Transform t)
+	{
+		for (; t != null; t = t.parent)
+		{
+			Animator a = t.GetComponent<Animator>();
+			if (a != null && !a.GetCurrentAnimatorStateInfo(0).loop && a.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f) return true;
+		}
+		return false;
+	}
+
 	/// <summary>What a screen would show.</summary>
 	public static void Show(System.IO.TextWriter o)
 	{
@@ -133,7 +144,7 @@ public static class Program
 		List<string> texts = new List<string>();
 		foreach (Text t in (Text[])UnityEngine.Object.FindObjectsOfType(typeof(Text)))
 		{
-			if (string.IsNullOrEmpty(t.text)) continue;
+			if (string.IsNullOrEmpty(t.text) || PlayedOut(t.transform)) continue;
 			Transform owner = t.transform.parent != null && t.name == "Text" ? t.transform.parent : t.transform;
 			Button b = owner.GetComponent<Button>();
 			texts.Add(owner.name + ": " + t.text + (b != null && !b.interactable ? " [locked]" : string.Empty));

@@ -113,6 +113,14 @@ public static class GameScenes
 		return b;
 	}
 
+	/// <summary>A button whose label is a text of the table.</summary>
+	static Button Btn(string name, int textID, Transform parent = null, Action onClick = null)
+	{
+		Button b = Btn(name, parent, onClick);
+		Add<UIGameText>(b.transform.GetChild(0).gameObject).textID = textID;
+		return b;
+	}
+
 	static TextMesh WorldText(string name, float x, float y, string text, Transform parent = null)
 	{
 		GameObject go = Obj(name, x, y, parent);
@@ -247,7 +255,7 @@ public static class GameScenes
 		loader.initInput = true;
 	}
 
-	/// <summary>An entry per Achievements.achievementsList value.</summary>
+	/// <summary>An entry per Achievements.achievementsList value; with no parent, the popup's list.</summary>
 	static AchievementsTypes[] AchievementTypes(Transform parent)
 	{
 		List<AchievementsTypes> list = new List<AchievementsTypes>();
@@ -256,7 +264,7 @@ public static class GameScenes
 			int id = (int)a;
 			AchievementsTypes t = new AchievementsTypes {
 				achieveID = (short)id, Icon = Spr("Icon " + a), TitleTextID = 100 + id, DescTextID = 110 + id,
-				achievedTextID = 120, unachievedTextID = 121
+				achievedTextID = parent == null ? 122 : 120, unachievedTextID = 121
 			};
 			if (parent != null)
 			{
@@ -282,10 +290,10 @@ public static class GameScenes
 		GameObject menu = Obj("MainMenu");
 		ClickToTheScene ctts = Add<ClickToTheScene>(menu);
 		ctts.sceneList = new[] {
-			Entry(Btn("New Game", menu.transform), "ChSelMenu"),
-			Entry(Btn("Countinue", menu.transform), "ChSelMenu"),
-			Entry(Btn("Achievements", menu.transform), "Achievements"),
-			Entry(Btn("Quit", menu.transform), "Quit"),
+			Entry(Btn("New Game", 10, menu.transform), "ChSelMenu"),
+			Entry(Btn("Countinue", 11, menu.transform), "ChSelMenu"),
+			Entry(Btn("Achievements", 12, menu.transform), "Achievements"),
+			Entry(Btn("Quit", 13, menu.transform), "Quit"),
 		};
 
 		GameObject popupObj = Obj("Popup");
@@ -350,7 +358,7 @@ public static class GameScenes
 		foreach (SceneMgr.ChapterInfo ch in SceneMgr.infoPak.chapterInfo)
 			list.Add(Entry(Btn(ch.chapterName, menu.transform), ch.chapterName));
 		ctts.sceneList = list.ToArray();
-		Btn("Back", menu.transform, () => ctts.GoToTheMenuWithDestroy("MainMenu"));
+		Btn("Back", 15, menu.transform, () => ctts.GoToTheMenuWithDestroy("MainMenu"));
 		MenuFloor();
 	}
 
@@ -372,7 +380,7 @@ public static class GameScenes
 			list.Add(Entry(b, st.stageName));
 		}
 		ctts.sceneList = list.ToArray();
-		Btn("Back", null, () => ctts.GoToTheMenuWithDestroy("ChSelMenu"));
+		Btn("Back", 15, null, () => ctts.GoToTheMenuWithDestroy("ChSelMenu"));
 		MenuFloor();
 	}
 

@@ -9,6 +9,14 @@ public class UIGameText : MonoBehaviour
 {
 	public int textID;
 
+	void Awake()
+	{
+		// The text and the font follow the language of the save, which may not be looked up yet.
+		if ( SceneMgr.GetGameDB() != null ) {
+			SetText( textID );
+		}
+	}
+
 	public void SetText( int id )
 	{
 		textID = id;

@@ -47,6 +47,23 @@ public class TablesTests
 	}
 
 	[Fact]
+	public void MenuLabelsAndThePopupQuestionAreTextsOfTheSavedLanguage()
+	{
+		Game.Boot();
+		SceneMgr.GetGameDB().savData.options.language = (int)SceneMgr.GameLanguage.French;
+		SceneMgr.GetGameDB().setStageScore(new GameDB.stageScore { stageHashCode = Utility.generateHash("Stage01"), minSec = 30, isPlayed = true });
+		Game.WaitScene("MainMenu");
+		string[] labels = Array.ConvertAll(new[] { "New Game", "Countinue", "Achievements", "Quit" },
+			n => Game.Button(n).transform.GetChild(0).GetComponent<UnityEngine.UI.Text>().text);
+		Assert.Equal(new[] { "Nouvelle partie", "Continuer", "Succès", "Quitter" }, labels);
+		Game.Click("New Game");
+		UnityEngine.UI.Text question = Game.Find<UnityEngine.UI.Text>("Question");
+		Assert.Equal("Effacer la progression et commencer une nouvelle partie ?", question.text);
+		Assert.Equal("UI French", question.font.name);
+		Game.NoErrors();
+	}
+
+	[Fact]
 	public void TheShippedPakIsWhatLoadDBMakesFromTheShippedTables()
 	{
 		Game.Boot();
