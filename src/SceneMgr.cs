@@ -1519,12 +1519,14 @@ public static class SceneMgr
 
         StageInfo stinfo = GetStageInfo( hashCodeOfStageName );
 
-        // A stage is open when it has no requirement at all, or when its named unlock stage is
-        // cleared; unlockItemNum on its own is never checked here.
-        if ( stinfo.unlockItemNum == 0 ){
-            if ( ( stinfo.unlockStageName == null ) || ( stinfo.unlockStageName.Length <= 0 ) ){
-                return true;
-            }
+        // A stage is open once the hats held reach its unlockItemNum, and then when it names no
+        // unlock stage or its named unlock stage is cleared.
+        if ( GetCoinCntByType( 0 ) < stinfo.unlockItemNum ){
+            return false;
+        }
+
+        if ( ( stinfo.unlockStageName == null ) || ( stinfo.unlockStageName.Length <= 0 ) ){
+            return true;
         }
 
         if ( ( !string.IsNullOrEmpty( stinfo.unlockStageName ) ) && IsClearStage( Utility.generateHash( stinfo.unlockStageName ) ) ){

@@ -59,6 +59,11 @@ public class MenuTests
 
 		db.setStageScore(new GameDB.stageScore { stageHashCode = stage2, minSec = 30, isPlayed = true });
 		Assert.True(SceneMgr.CheckUnlockedChapter(Utility.generateHash("Ch02")));
+		// Stage03 also needs a hat.
+		uint stage3 = Utility.generateHash("Stage03");
+		Assert.False(SceneMgr.CheckUnlockedStage(stage3));
+		db.savData.coinData.Add(new GameDB.coinData { stageHashCode = Utility.generateHash("Stage01"), id = 0, type = 0 });
+		Assert.True(SceneMgr.CheckUnlockedStage(stage3));
 		Assert.False(SceneMgr.CheckUnlockedChapter(Utility.generateHash("NoSuchChapter")));
 		Assert.Equal(2, db.GetClearStageCnt(Utility.generateHash("Ch01")));
 	}
