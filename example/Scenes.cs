@@ -216,8 +216,10 @@ public static class GameScenes
 		core.whatIsIgnore = Mask("Player", "Background", "UI", "Bullet");
 		core.ColorSet01 = Palette(0); core.ColorSet02 = Palette(1); core.ColorSet03 = Palette(2);
 		core.ColorSet04 = Palette(3); core.ColorSet05 = Palette(4); core.ColorSet06 = Palette(5);
-		// The project's layer collision matrix: bullets pass through each other.
+		// The project's layer collision matrix: bullets pass through each other, and meet the
+		// player's BarrageCollider (Ignore Raycast) and not its controller.
 		Physics.IgnoreLayerCollision(Layer("Bullet"), Layer("Bullet"));
+		Physics.IgnoreLayerCollision(Layer("Bullet"), Layer("Player"));
 
 		GameObject fader = Obj("SceneFadeInOut");
 		SceneFadeInOut fade = Add<SceneFadeInOut>(fader);
@@ -467,7 +469,8 @@ public static class GameScenes
 		p.aim = Obj("Aim", 0, 0.5f, player.transform);
 		p.aimSprite = Obj("AimSprite", 0, 1f, p.aim.transform);
 		p.barrageCollObj = Obj("BarrageCollider", 0, 0.5f, player.transform);
-		p.barrageCollObj.layer = Layer("Player");
+		// Out of the rays, so that a monster's line of sight meets the player's controller.
+		p.barrageCollObj.layer = Layer("Ignore Raycast");
 		Trigger(p.barrageCollObj, 0.7f, 1.1f);
 
 		ProgressBar Bar(string name)

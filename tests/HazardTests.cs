@@ -73,6 +73,29 @@ public class HazardTests
 	}
 
 	[Fact]
+	public void AMonsterLeavesItsPathForAPlayerWithinItsRadius()
+	{
+		Game.ToStage("Stage02");
+		GameObject monster = GameObject.Find("Monster");
+		Game.Place(monster.transform.position.x, 0.01f);
+		Game.Frames(10);
+		Assert.False(monster.GetComponent<FollowPath>().isMoving);
+		Game.WaitFor(() => P.IsDead(), 150);
+	}
+
+	[Fact]
+	public void ACannonballThatTouchesThePlayerKillsIt()
+	{
+		Game.ToStage("Stage02");
+		Game.Place(10f, 0.01f);
+		GameObject ball = Object.Instantiate(Game.Find<Cannon>("Cannon").cannonBallPrefab, P.controller.bounds.center, Quaternion.identity);
+		ball.GetComponent<CannonBall>().SetInfo(0f, false, 0f, 0f);
+		Game.Frames(2);
+		Assert.False(ball.activeSelf);
+		Assert.True(P.IsDead());
+	}
+
+	[Fact]
 	public void ACrumblingFloorFallsSlowlyAndASeparatorDropsItsBlocks()
 	{
 		Game.ToStage("Stage02");
