@@ -182,6 +182,9 @@ public class SimpleListBox : MonoBehaviour {
 	/// </summary>
 	void ApplyPreset()
 	{
+		if (listPreset == preset.none)
+			return;
+
 		GameDB.optionData options = gameDB.savData.options;
 		if (listPreset == preset.language) {
 			options.language = listIndex;
@@ -198,11 +201,9 @@ public class SimpleListBox : MonoBehaviour {
 		} else if (listPreset == preset.vsync) {
 			options.vsync = listIndex;
 			QualitySettings.vSyncCount = listIndex;
-		} else if (listPreset == preset.colorSet) {
+		} else {
 			// Saving applies the colour set (GameDB.ResetSystem).
 			options.colorSetID = listIndex;
-		} else {
-			return;
 		}
 		gameDB.save();
 		gameDB.flush();
