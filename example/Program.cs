@@ -158,9 +158,14 @@ public static class Program
 		if (p != null && p.gameObject.activeInHierarchy)
 		{
 			Vector3 pos = p.transform.position;
+			// The player's own ground rays, read only: its check re-parents it and starts crumbling floors.
+			bool grounded = false;
+			for (int i = -2; i <= 2; i++)
+				grounded |= Physics.Raycast(pos + p.controller.center + Vector3.right * (p.controller.radius * 0.5f * i), Vector3.down, out RaycastHit hit,
+					p.controller.height * 0.5f + (p.transform.parent == null ? 0.1f : 0.3f), p.whatIsGround) && !hit.collider.isTrigger;
 			string state = p.IsDead() ? "dead" : p.IsDashMode() ? "dashing" : p.wallRiding ? "wall riding" : p.isJumping() ? "jumping" : "normal";
 			o.WriteLine("player: (" + pos.x.ToString("0.00") + ", " + pos.y.ToString("0.00") + ") " + state
-				+ (p.isGroundedBySelf() ? ", grounded" : ", in the air") + ", combo gauge " + p.currentComboGauge
+				+ (grounded ? ", grounded" : ", in the air") + ", combo gauge " + p.currentComboGauge
 				+ (p.isActiveMenu() ? ", menu open" : string.Empty));
 		}
 		AudioSource bgm = SceneMgr.GetBGMMgr();

@@ -1,4 +1,5 @@
 // Job 6: playing a stage with Player3D; the jump, dash and death rules.
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -66,6 +67,22 @@ public class PlayTests
 		Assert.True(P != null && P.gameObject.activeInHierarchy);
 		Assert.Equal(0f, P.transform.position.x, 2);
 		Game.NoErrors();
+	}
+
+	[Fact]
+	public void ShowOnlyReadsAPlayerThatDashedOffAMovingPlatform()
+	{
+		Game.ToStage("Stage02");
+		Game.Place(4f, 2f);
+		Game.WaitFor(() => P.transform.parent != null, 60);
+		Game.Aim(P.transform.position + new Vector3(3, 0.5f, 0));
+		Game.Tap(KeyCode.E);
+		Game.Tap(KeyCode.E);
+		Game.Frames(10);
+		StringWriter shown = new StringWriter();
+		Program.Run("show", shown);
+		Assert.Contains("dashing, in the air", shown.ToString());
+		Assert.NotNull(P.transform.parent);
 	}
 
 	[Fact]
