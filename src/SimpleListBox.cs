@@ -195,6 +195,9 @@ public class SimpleListBox : MonoBehaviour {
 					box.SetID(box.GetID());
 				}
 			}
+			// So are the texts on screen; a hidden one takes the language when it is shown.
+			foreach (UIGameText text in (UIGameText[])FindObjectsOfType(typeof(UIGameText)))
+				text.SetText(text.textID);
 		} else if (listPreset == preset.resolution) {
 			options.resolution = listIndex;
 			Screen.SetResolution(Screen.resolutions[listIndex].width, Screen.resolutions[listIndex].height, Screen.fullScreen);

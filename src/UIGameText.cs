@@ -9,7 +9,7 @@ public class UIGameText : MonoBehaviour
 {
 	public int textID;
 
-	void Awake()
+	void OnEnable()
 	{
 		// The text and the font follow the language of the save, which may not be looked up yet.
 		if ( SceneMgr.GetGameDB() != null ) {

@@ -38,6 +38,7 @@ public static class Game
 			SaveDir = Path.Combine(Path.GetTempPath(), "cs2-tests", Guid.NewGuid().ToString("N"));
 			Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", SaveDir);
 			Steamworks.SteamUserStats.ResetAllStats();
+			Host.Reset(); // the display starts at the size the new folder keeps
 		}
 		Array.Clear(Host.Pads, 0, Host.Pads.Length);
 		Host.LoadNow("Boot");

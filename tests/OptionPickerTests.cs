@@ -1,5 +1,6 @@
 // Job 4: the option pickers (SimpleListBox presets).
 using UnityEngine;
+using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Xunit;
 
@@ -54,6 +55,7 @@ public class OptionPickerTests
 		Step("Colour Set", KeyCode.A);
 		Assert.Equal("VSync activée", Game.Find<SimpleListBox>("VSync").uiText.text);
 		Assert.Equal("Marchez sur un interrupteur pour changer la couleur", SceneMgr.GetText(1));
+		Assert.Equal("Nouvelle partie", Game.Button("New Game").transform.GetChild(0).GetComponent<Text>().text);
 		Assert.Equal(new[] { 1600, 900 }, new[] { Screen.width, Screen.height });
 		Assert.Equal(5, CoreValues.GetColorSetID());
 
@@ -61,7 +63,8 @@ public class OptionPickerTests
 		Game.Boot(keepSave: true);
 		Game.WaitScene("MainMenu");
 		GameDB.optionData saved = SceneMgr.GetGameDB().savData.options;
-		Assert.Equal(new[] { 1, 5 }, new[] { saved.language, saved.colorSetID });
+		Assert.Equal(new[] { 1, 1, 5 }, new[] { saved.language, saved.resolution, saved.colorSetID });
+		Assert.Equal(new[] { 1600, 900 }, new[] { Screen.width, Screen.height });
 		Assert.Equal(5, CoreValues.GetColorSetID());
 		Assert.Equal("Français", Game.Find<SimpleListBox>("Language").uiText.text);
 		Game.NoErrors();

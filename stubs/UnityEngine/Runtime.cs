@@ -127,16 +127,31 @@ namespace UnityEngine
 
 		static Screen() { Reset(); }
 
-		/// <summary>The display as a program finds it when it starts.</summary>
+		// Unity keeps the window size among its player prefs; here a file in the save folder.
+		static string KeptSize { get { return Path.Combine(Application.persistentDataPath, "screen.txt"); } }
+
+		/// <summary>The display as a program finds it when it starts: the window size set last, else 1280 x 720.</summary>
 		internal static void Reset()
 		{
 			currentResolution = modes[modes.Length - 1];
 			width = 1280;
 			height = 720;
 			fullScreen = false;
+			if (File.Exists(KeptSize))
+			{
+				string[] kept = File.ReadAllText(KeptSize).Split(' ');
+				Set(int.Parse(kept[0]), int.Parse(kept[1]), bool.Parse(kept[2]));
+			}
 		}
 
 		public static void SetResolution(int w, int h, bool full)
+		{
+			Directory.CreateDirectory(Application.persistentDataPath);
+			File.WriteAllText(KeptSize, w + " " + h + " " + full);
+			Set(w, h, full);
+		}
+
+		static void Set(int w, int h, bool full)
 		{
 			width = w;
 			height = h;
