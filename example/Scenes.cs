@@ -220,6 +220,8 @@ public static class GameScenes
 		// player's BarrageCollider (Ignore Raycast) and not its controller.
 		Physics.IgnoreLayerCollision(Layer("Bullet"), Layer("Bullet"));
 		Physics.IgnoreLayerCollision(Layer("Bullet"), Layer("Player"));
+		// Shots pass through enemies, the boss that fires them among them.
+		Physics.IgnoreLayerCollision(Layer("Bullet"), Layer("Enemy"));
 
 		GameObject fader = Obj("SceneFadeInOut");
 		SceneFadeInOut fade = Add<SceneFadeInOut>(fader);
@@ -703,11 +705,12 @@ public static class GameScenes
 		sep.childObjs = blocks.ToArray();
 		Switch("RedSwitch", 30, 0.15f, 0, ColorSwitch.SwitchMode.NormalMode);
 
+		// The boss's pivot is at its feet (Boss001AI puts it on the ground); its body is above.
 		GameObject boss = Obj("Boss", 44, 1);
 		boss.tag = "Boss";
 		boss.layer = Layer("Enemy");
 		Add<SpriteRenderer>(boss).sprite = Spr("Boss", 1.5f, 1.5f);
-		Trigger(boss, 1.5f, 1.5f);
+		Trigger(boss, 1.5f, 1.5f).center = new Vector3(0, 0.75f, 0);
 		EnemyObj eo = Add<EnemyObj>(boss);
 		eo.regenerationGauge = 60;
 		Add<DieInOneHit>(boss).checkDashMode = true;
@@ -716,15 +719,21 @@ public static class GameScenes
 		bs.type = BarrageShooter.BarrageType.Basic;
 		bs.maximumCreateNum = 1;
 		bs.fireSfx = Clip("barrage");
+		bs.guidedObj = Obj("Gun", 0, 0.75f, boss.transform);
 		Shooter sh = Add<Shooter>(boss);
 		sh.barrShooter = bs;
 		sh.positions = new GameObject[8];
 		sh.effects = new GameObject[8];
+		// Muzzles on the body's rim, facing out in pairs: up, up-left/up-right, left/right (fire45),
+		// down-left/down-right, down.
+		float[] turns = { 0, 45, 315, 90, 270, 135, 225, 180 };
 		for (int i = 0; i < 8; i++)
 		{
-			sh.positions[i] = Obj("Muzzle" + i, 0, 0, boss.transform);
-			sh.positions[i].transform.rotation = Quaternion.Euler(0, 0, 45 * i);
-			sh.effects[i] = Obj("Flash" + i, 0, 0, boss.transform);
+			Quaternion turn = Quaternion.Euler(0, 0, turns[i]);
+			Vector3 rim = new Vector3(0, 0.75f, 0) + turn * Vector3.up * 0.8f;
+			sh.positions[i] = Obj("Muzzle" + i, rim.x, rim.y, boss.transform);
+			sh.positions[i].transform.rotation = turn;
+			sh.effects[i] = Obj("Flash" + i, rim.x, rim.y, boss.transform);
 			sh.effects[i].SetActive(false);
 		}
 		AnimatorState attack = new AnimatorState("Attack", true);

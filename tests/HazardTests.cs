@@ -96,6 +96,21 @@ public class HazardTests
 	}
 
 	[Fact]
+	public void AVolleyOfTheBossLeavesTheBossAndFlies()
+	{
+		Game.ToStage("Stage02");
+		Transform boss = GameObject.Find("Boss").transform;
+		Game.Place(boss.position.x - 4f, 0.01f);
+		System.Func<CannonBall[]> near = () => System.Array.FindAll((CannonBall[])Object.FindObjectsOfType(typeof(CannonBall)),
+			b => (b.transform.position - boss.position).magnitude < 1.5f);
+		Game.WaitFor(() => near().Length > 0, 120);
+		CannonBall[] volley = near();
+		Game.Frames(30);
+		Assert.Contains(volley, b => b.gameObject.activeSelf && (b.transform.position - boss.position).magnitude > 1.5f);
+		Assert.Equal(0f, boss.eulerAngles.z);
+	}
+
+	[Fact]
 	public void ACrumblingFloorFallsSlowlyAndASeparatorDropsItsBlocks()
 	{
 		Game.ToStage("Stage02");
