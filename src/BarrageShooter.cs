@@ -140,7 +140,7 @@ public class BarrageShooter : MonoBehaviour
 
 		// Once a term burst is in progress it carries on even after the player leaves the monitor
 		// sphere.
-		if (monitorMode == false || playerMonitor == true || (monitorMode == true && fireTermCnt > 0) ) {
+		if (monitorMode == false || playerMonitor == true || (monitorMode == true && fireTermCnt > 0 && fireTermCnt < fireTerm) ) {
 			if (guidedCannon == true && playerCollider != null) {
 				// With a term, aiming is refreshed only at the start or end of a burst, so shots
 				// inside a burst share one direction.

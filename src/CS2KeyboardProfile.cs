@@ -42,7 +42,7 @@ public class CS2KeyboardProfile : CustomInputDeviceProfile
 
             new InputControlMapping {
                 Handle = "Combo",
-                Target = InputControlType.LeftTrigger,
+                Target = InputControlType.RightTrigger,
                 Source = KeyCodeButton( KeyCode.V, KeyCode.K )
             },
 

@@ -58,7 +58,9 @@ public class CSVLoader {
 							if (csv.text [i + 1] == '"') {
 								csvDatas [lineCount] [j] += csv.text [i + 1];
 								i += 2;
-							} else if (csv.text [i + 1] == separater || csv.text [i + 1] == '\r' ||csv.text [i + 1] == '\n') {
+							} else {
+								// Any other quote closes the quoted part; what follows is read
+								// into the same field.
 								i++;
 								break;
 							}
@@ -79,8 +81,8 @@ public class CSVLoader {
 		}
 
 		// A trailing newline leaves a final row with a single empty field. It is dropped because
-		// it is narrower than the widest row.
-		if( csvDatas.Count>0 && csvDatas[csvDatas.Count-1].Count < rowCont )
+		// it is narrower than the widest row, or is that empty field in a file of one column.
+		if( csvDatas.Count>0 && ( csvDatas[csvDatas.Count-1].Count < rowCont || ( rowCont == 0 && csvDatas[csvDatas.Count-1][0] == string.Empty ) ) )
 			csvDatas.Remove(csvDatas[csvDatas.Count-1]);
 		else
 			lineCount++;

@@ -97,9 +97,9 @@ public class ColorSelector : MonoBehaviour {
 	public void Update() {
 		if (rotationCorrect && transform.parent != null)
 		{
-			// Quaternion.z is used as an angle here, not Euler degrees.
-			float parentRot = transform.parent.rotation.z;
-			transform.rotation = Quaternion.identity;
+			// Turned back by the parent's angle in degrees, so the object stays upright.
+			float parentRot = transform.parent.rotation.eulerAngles.z;
+			transform.localRotation = Quaternion.identity;
 			transform.Rotate ( Vector3.forward, -parentRot );
 		}
 	}

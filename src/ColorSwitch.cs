@@ -167,12 +167,13 @@ public class ColorSwitch : MonoBehaviour {
 	void OnTriggerEnter( Collider collision )
 	{		
 		// Fires only for checker layers, when the background is not already this colour and the
-		// switch is not dimmed.
+		// switch is not dimmed, nor hidden by a use in DisableMode.
 		if (((whatIsChecker.value & (1 << collision.gameObject.layer)) > 0) &&
 			 Colors != null &&
 			 colorIndex < Colors.Length &&
 			 Camera.main.backgroundColor != Colors [colorIndex] &&
-			 rendererComp.material.color != disableColor) {
+			 rendererComp.material.color != disableColor &&
+			 sprRendComp.color.a > 0.0f) {
 
 			SceneMgr.SfxPlay(switchSfx);
 

@@ -160,9 +160,9 @@ public class ControllerPopup : Popup
 	public void Update () {
 		if (WaitingPanel != null && WaitingPanel.activeSelf == true && selectedText != null) {
 			foreach (KeyCode kcode in System.Enum.GetValues(typeof(KeyCode))) {
-				// Key-up rather than key-down, so the press that opened the wait cannot end it.
-				// The first matching code wins and the loop breaks.
-				if(Input.GetKeyUp(kcode)) {
+				// Key-down, so letting go of the key that opened the wait cannot end it; ResetInputAxes
+				// dropped that press. The first matching code wins and the loop breaks.
+				if(Input.GetKeyDown(kcode)) {
 					Key inputKey = ControllerMgr.KeyCode2InControlKey(kcode);
 					if(inputKey != Key.None) {
 						selectedText.text = inputKey.ToString();

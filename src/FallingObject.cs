@@ -18,7 +18,7 @@ public class FallingObject : MonoBehaviour
     void ReleasePlayer(UnityEngine.GameObject obj)
     {
         //> find all children
-        for (int i = 0; i < obj.transform.childCount; i++)
+        for (int i = obj.transform.childCount - 1; i >= 0; i--)
         {
             Transform child = obj.transform.GetChild(i);
             // Player-layer children are unparented so the Destroy below leaves them alive.

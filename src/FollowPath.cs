@@ -162,7 +162,7 @@ public class FollowPath : MonoBehaviour
 					Vector3 nextResult = (currentPoint.Current as Transform).position;	// Current next position.
 					Vector3 currentPos = ((currentPoint.Current as Transform).position - result );
                     if( automaticReleaseForHierarchy && currentPos.sqrMagnitude > 0.25f ) {
-                        for( int i = 0; i < transform.childCount; i++ ) {
+                        for( int i = transform.childCount - 1; i >= 0; i-- ) {
                             transform.GetChild(i).parent = null;
                         }
 					}

@@ -119,6 +119,8 @@ public class GameDB : MonoBehaviour
 			this.fullScreen		= value.fullScreen;
 			this.vibration		= value.vibration;
 			this.vsync			= value.vsync;
+			this.param			= value.param;
+			this.enableLeaderboards	= value.enableLeaderboards;
 
 			this.colorSetID		= value.colorSetID;
 		}

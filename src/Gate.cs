@@ -263,7 +263,7 @@ public class Gate : MonoBehaviour {
 		bool down = SceneMgr.Input().Combo.WasPressed;
 		
 		// enemy 타입이면 enemy 오브젝트 확인 
-		if ( type == GateType.enemy ) {
+		if ( type == GateType.enemy && isLock == false ) {
 			UpdateGateState();
 		}
 		

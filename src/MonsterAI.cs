@@ -286,8 +286,8 @@ public class MonsterAI : MonoBehaviour
         }
         else
         {
-          //初期位置より離れた場所にいるので初期位置に戻す
-          this.transform.position = this.orgPos;
+          //目的地（初期位置か追跡中のプレイヤー）まで一歩以内なので、そこに置く
+          this.transform.position = this.destination;
           if (this.followPath != null)
           {
             this.followPath.isMoving = true;
@@ -307,6 +307,10 @@ public class MonsterAI : MonoBehaviour
   ///
   public void OnDrawGizmos()
   {
+    if (this.checkCollider == null)
+    {
+      this.checkCollider = this.GetComponent<Collider>();
+    }
     var cePos = this.checkCollider.bounds.center;
     Gizmos.DrawWireSphere(this.orgPos, this.monitorRadius);
     Gizmos.color = Color.red;

@@ -2423,8 +2423,8 @@ public class Player3D : MonoBehaviour
         float angle = Utility.GetAngle360(Vector3.up, vecForValue);
         aim.transform.Rotate(Vector3.forward, angle);
 
-        float angle2 = aimSprite.transform.rotation.z;
-        aimSprite.transform.rotation = Quaternion.identity;
+        float angle2 = aim.transform.rotation.eulerAngles.z;
+        aimSprite.transform.localRotation = Quaternion.identity;
         aimSprite.transform.Rotate(Vector3.forward, -angle2);
     }
 
@@ -2589,7 +2589,7 @@ public class Player3D : MonoBehaviour
 		    Vector3 vecDir = currPos - lastPos;
 		    // The capsule is swept over the distance actually moved, after collision and boundary
 		    // handling, so enemies passed through in a single large frame still register.
-		    RaycastHit[] hits = Physics.CapsuleCastAll(lastPos, currPos, controller.height * 0.5f, vecDir.normalized, vecDir.magnitude, whatIsEnemy);
+		    RaycastHit[] hits = Physics.CapsuleCastAll(lastPos, lastPos, controller.height * 0.5f, vecDir.normalized, vecDir.magnitude, whatIsEnemy);
             if (hits != null)
             {
                 for (int i = 0; i < hits.Length; ++i)

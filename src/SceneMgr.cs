@@ -852,6 +852,7 @@ public static class SceneMgr
     public static void LoadLevelWithoutFading( string name ) {
         ResetLevel();
 
+        levelIndex = -1;
         levelName = name;
         SceneManager.LoadScene( name );
     }

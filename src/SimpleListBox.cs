@@ -131,6 +131,7 @@ public class SimpleListBox : MonoBehaviour {
 			for (int i = 0; i < listText.Length; i++) {
 				listText [i] = SceneMgr.GetText (32+i);
 			}
+			SetText (listIndex);
 		}
 	}
 	
@@ -192,7 +193,6 @@ public class SimpleListBox : MonoBehaviour {
 			foreach (SimpleListBox box in (SimpleListBox[])FindObjectsOfType(typeof(SimpleListBox))) {
 				if (box.listPreset == preset.vsync) {
 					box.SetText();
-					box.SetID(box.GetID());
 				}
 			}
 			// So are the texts on screen; a hidden one takes the language when it is shown.

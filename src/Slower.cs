@@ -25,12 +25,14 @@ public class Slower : MonoBehaviour
 	/// </summary>
 	void OnDisable()
 	{
-		Time.timeScale = backupTimeScale;
+		if (startTheSlowMotion)
+			Time.timeScale = backupTimeScale;
 	}
 
 	void OnDestroy()
 	{
-		Time.timeScale = backupTimeScale;
+		if (startTheSlowMotion)
+			Time.timeScale = backupTimeScale;
 	}
 	
 	// Update is called once per frame

@@ -153,7 +153,8 @@ public class StartPoint : MonoBehaviour {
 
 			gameDB.SetRecentlyPlayedChapter (SceneMgr.GetChapterName ());
 
-			achievements.UpdateAchievements (false, true, SceneManager.GetActiveScene ().name);
+			if (achievements != null)
+				achievements.UpdateAchievements (false, true, SceneManager.GetActiveScene ().name);
 
 			gameDB.save ();
 
@@ -196,7 +197,7 @@ public class StartPoint : MonoBehaviour {
 				save = true;
 			}
 
-			if (achievements.UpdateAchievements (false, true, SceneManager.GetActiveScene ().name)) {
+			if (achievements != null && achievements.UpdateAchievements (false, true, SceneManager.GetActiveScene ().name)) {
 				save = true;
 			}
 

@@ -66,6 +66,22 @@ public class ClearingTests
 	}
 
 	[Fact]
+	public void AClearIsSavedInAStageWithNoAchievementsObject()
+	{
+		Game.ToStage("Stage01");
+		Object.Destroy(GameObject.Find("Achievements"));
+		SceneMgr.RestartLevel();
+		Game.WaitFor(() => SceneMgr.IsFading());
+		Game.WaitScene("Stage01");
+		StartPoint sp = Game.Find<StartPoint>("StartPoint");
+		sp.currentSec = 15f;
+		Assert.True(sp.UpdateScore());
+		sp.currentSec = 11f;
+		Assert.True(sp.UpdateScore());
+		Assert.Equal(11f, SceneMgr.GetGameDB().getStageScore("Stage01").minSec);
+	}
+
+	[Fact]
 	public void RanksChangeAtTheirThresholds()
 	{
 		Assert.Equal(5, StartPoint.GetScore(20f, 20f));

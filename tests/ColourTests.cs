@@ -42,6 +42,9 @@ public class ColourTests
 		StepOn(22f);
 		Assert.Equal(Palette[0], Camera.main.backgroundColor);
 		Assert.Equal(0f, GameObject.Find("RedDisableSwitch").GetComponent<SpriteRenderer>().color.a);
+		StepOn(17f);
+		StepOn(22f);
+		Assert.Equal(Palette[1], Camera.main.backgroundColor);
 		Game.NoErrors();
 	}
 
@@ -85,6 +88,14 @@ public class ColourTests
 		SceneMgr.ApplyObjsByTheColor(Palette[1]);
 		Assert.True(Shown("RedWall"));
 		Assert.False(Shown("YellowWall"));
+
+		// A coloured object that corrects its rotation stays upright on a turned parent.
+		Transform wall = GameObject.Find("RedWall").transform;
+		wall.parent = new GameObject("Turned").transform;
+		wall.parent.rotation = Quaternion.Euler(0, 0, 90);
+		wall.GetComponent<ColorSelector>().rotationCorrect = true;
+		Game.Frames(1);
+		Assert.Equal(0f, wall.rotation.z, 3);
 	}
 
 	[Fact]

@@ -74,6 +74,11 @@ public class ControllerTests
 		Assert.Equal(new Color(1f, 0.5f, 0.5f), trophy.GetComponent<Renderer>().material.color);
 		Host.ReleaseKey(KeyCode.D);
 		Host.ReleaseKey(KeyCode.Space);
+		// The profile's combo keys drive a control that Combo is bound to.
+		Host.PressKey(KeyCode.V);
+		Game.Frames(1);
+		Assert.True(SceneMgr.Input().Combo.IsPressed);
+		Host.ReleaseKey(KeyCode.V);
 		Game.NoErrors();
 	}
 }

@@ -26,6 +26,9 @@ public class HazardTests
 		Assert.Equal(2f, P.comboBar.transform.localScale.x, 3);
 		Game.Frames(2);
 		Assert.Equal(gate.opned, gate.gateSp.sprite);
+		gate.SetLock(true);
+		Game.Frames(2);
+		Assert.Equal(gate.closed, gate.gateSp.sprite);
 		Game.NoErrors();
 	}
 
@@ -35,6 +38,9 @@ public class HazardTests
 		Game.ToStage("Stage02");
 		Transform plat = GameObject.Find("MovingPlatform").transform;
 		Transform monster = GameObject.Find("Monster").transform;
+		// What it carries is let go when it jumps from its last point back to the first.
+		Transform[] riders = { new GameObject("Rider0").transform, new GameObject("Rider1").transform };
+		foreach (Transform r in riders) r.parent = monster;
 		float maxX = 0f, minX = 99f, monsterMaxY = 0f;
 		bool monsterBack = false;
 		for (int i = 0; i < 400; i++)
@@ -48,6 +54,7 @@ public class HazardTests
 		Assert.Equal(8f, maxX, 1);
 		Assert.Equal(4f, minX, 1);
 		Assert.True(monsterBack);
+		Assert.All(riders, r => Assert.Null(r.parent));
 	}
 
 	[Fact]
@@ -80,7 +87,40 @@ public class HazardTests
 		Game.Place(monster.transform.position.x, 0.01f);
 		Game.Frames(10);
 		Assert.False(monster.GetComponent<FollowPath>().isMoving);
+		// Within a step of its target it stops there, not back at the point it left. It looks from
+		// a collider ahead of its pivot, which still sees the player from there.
+		BoxCollider eye = monster.GetComponent<BoxCollider>();
+		eye.center = new Vector3(0f, -1f, 0f);
+		monster.transform.position = P.controller.bounds.center + new Vector3(0.02f, 0f, 0f);
+		Game.Frames(1);
+		Assert.True((monster.transform.position - P.controller.bounds.center).magnitude < 0.05f);
+		eye.center = Vector3.zero;
 		Game.WaitFor(() => P.IsDead(), 150);
+	}
+
+	[Fact]
+	public void AShooterOnWatchFiresOnlyWhileThePlayerIsNear()
+	{
+		Game.ToStage("Stage02");
+		GameObject.Find("Boss").SetActive(false);
+		GameObject.Find("Cannon").SetActive(false);
+		GameObject watcher = new GameObject("Watcher");
+		watcher.SetActive(false);
+		BarrageShooter bs = watcher.AddComponent<BarrageShooter>();
+		bs.monitorMode = true;
+		bs.monitorRadius = 2f;
+		bs.whatIsPlayer = GameScenes.Mask("Player");
+		bs.fireCycle = 0.1f;
+		bs.fireTerm = 2;
+		bs.termSec = 0.1f;
+		bs.transform.position = new Vector3(8f, 5f, 0f);
+		watcher.SetActive(true);
+		System.Func<int> balls = () => Object.FindObjectsOfType(typeof(CannonBall)).Length;
+		Game.Frames(60);
+		Assert.Equal(0, balls());
+		Game.Place(8f, 3.5f);
+		Game.Frames(30);
+		Assert.True(balls() > 0);
 	}
 
 	[Fact]

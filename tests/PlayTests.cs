@@ -70,6 +70,20 @@ public class PlayTests
 	}
 
 	[Fact]
+	public void ARestartReloadsTheLevelLoadedLastByNameOrByIndex()
+	{
+		Game.ToStage("Stage01");
+		SceneMgr.LoadLevel(System.Array.IndexOf(GameScenes.Order, "Stage02"));
+		Game.WaitScene("Stage02");
+		SceneMgr.LoadLevel("Stage01");
+		Game.WaitScene("Stage01");
+		SceneMgr.RestartLevel();
+		Game.WaitFor(() => SceneMgr.IsFading());
+		Game.WaitFor(() => !SceneMgr.IsFading());
+		Assert.Equal("Stage01", Game.Scene);
+	}
+
+	[Fact]
 	public void ShowOnlyReadsAPlayerThatDashedOffAMovingPlatform()
 	{
 		Game.ToStage("Stage02");

@@ -83,16 +83,19 @@ public class TablesTests
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "cs2-csv-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
-		File.WriteAllText(Path.Combine(dir, "t.txt"), "id\tname\r\n1\t\"a\tb\"\r\n2\t\"say \"\"hi\"\"\"\r\n");
+		File.WriteAllText(Path.Combine(dir, "t.txt"), "id\tname\r\n1\t\"a\tb\"\r\n2\t\"say \"\"hi\"\"\"\r\n3\t\"x\"y\r\n");
 		string old = Resources.folder;
 		Resources.folder = dir;
 		try
 		{
-			List<List<string>> rows = CSVLoader.ReadEx("t", true);
-			Assert.Equal(2, rows.Count);
+			List<List<string>> rows = null;
+			// A quote closed before an ordinary character once left the reader spinning.
+			Assert.True(System.Threading.Tasks.Task.Run(() => rows = CSVLoader.ReadEx("t", true)).Wait(5000));
+			Assert.Equal(3, rows.Count);
 			Assert.Equal(new[] { "1", "a\tb" }, rows[0]);
 			Assert.Equal(new[] { "2", "say \"hi\"" }, rows[1]);
-			Assert.Equal(3, CSVLoader.ReadEx("t", false).Count);
+			Assert.Equal(new[] { "3", "xy" }, rows[2]);
+			Assert.Equal(4, CSVLoader.ReadEx("t", false).Count);
 		}
 		finally { Resources.folder = old; }
 	}

@@ -53,8 +53,8 @@ namespace UnityEngine
 			up = new HashSet<KeyCode>(pendingUp);
 			pendingDown.Clear();
 			pendingUp.Clear();
-			// A key held through ResetInputAxes gives no key-up when let go; from then on it counts again.
-			up.RemoveWhere(k => suppressed.Remove(k));
+			// A key held through ResetInputAxes counts again once let go, and its key-up is seen.
+			suppressed.ExceptWith(up);
 			down.ExceptWith(suppressed);
 		}
 
