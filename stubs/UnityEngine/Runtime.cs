@@ -55,7 +55,6 @@ namespace UnityEngine
 			pendingUp.Clear();
 			// A key held through ResetInputAxes counts again once let go, and its key-up is seen.
 			suppressed.ExceptWith(up);
-			down.ExceptWith(suppressed);
 		}
 
 		internal static void Clear()
