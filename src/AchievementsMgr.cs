@@ -29,24 +29,24 @@ public class AchievementsMgr : MonoBehaviour
 					achieveList [i].Image.sprite = achieveList [i].Icon;
 				}
 				if (achieveList [i].Title != null) {
-					UIGameText dext = achieveList [i].Title.GetComponent<UIGameText> ();
-					if (dext != null) {
-						dext.SetText (achieveList [i].TitleTextID);
+					UIGameText titleText = achieveList [i].Title.GetComponent<UIGameText> ();
+					if (titleText != null) {
+						titleText.SetText (achieveList [i].TitleTextID);
 					}
 				}
 				if (achieveList [i].Desc != null) {
-					UIGameText dext = achieveList [i].Desc.GetComponent<UIGameText> ();
-					if (dext != null) {
-						dext.SetText (achieveList [i].DescTextID);
+					UIGameText descText = achieveList [i].Desc.GetComponent<UIGameText> ();
+					if (descText != null) {
+						descText.SetText (achieveList [i].DescTextID);
 					}
 				}
 				if (achieveList [i].State != null) {
-					UIGameText dsta = achieveList [i].State.GetComponent<UIGameText> ();
-					if (dsta != null) {
+					UIGameText stateText = achieveList [i].State.GetComponent<UIGameText> ();
+					if (stateText != null) {
 						// Both the state text and its colour follow the same saved flag.
-						bool archied = gameDB.checkAchievement( achieveList[i].achieveID );
-						dsta.SetText ( archied ? achieveList [i].achievedTextID : achieveList [i].unachievedTextID);
-						achieveList [i].State.color = archied ? achievedTextColor : unachievedTextColor;
+						bool achieved = gameDB.checkAchievement( achieveList[i].achieveID );
+						stateText.SetText ( achieved ? achieveList [i].achievedTextID : achieveList [i].unachievedTextID);
+						achieveList [i].State.color = achieved ? achievedTextColor : unachievedTextColor;
 					}
 				}
 			}

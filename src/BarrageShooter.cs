@@ -147,12 +147,12 @@ public class BarrageShooter : MonoBehaviour
 				if (fireTerm == 0 || (fireTerm > 0 && ( fireTermCnt >= fireTerm || fireTermCnt == 0 ))) {
 					Vector3 playerCenter = playerCollider.bounds.center;
 					Vector3 launch = launchPosition == null ? transform.position : launchPosition.transform.position;
-					float posX = playerCenter.x - launch.x;
-					float posY = playerCenter.y - launch.y;
+					float dx = playerCenter.x - launch.x;
+					float dy = playerCenter.y - launch.y;
 
 					// Subtracting 90 makes 0 point along +Y; e.g. a player straight above gives
 					// 90-90 = 0.
-					float angle = Mathf.Atan2 (posY, posX) * Mathf.Rad2Deg - 90f;
+					float angle = Mathf.Atan2 (dy, dx) * Mathf.Rad2Deg - 90f;
 					if (angle < 0f)
 						angle += 360f;
 
@@ -298,7 +298,7 @@ public class BarrageShooter : MonoBehaviour
 	public void NWayFire()
 	{
 		int mNum = maximumCreateNum;	// 発射制限数
-		int middleAngle = fireMaxAngle - fireMinAngle; // 角度　180とか1度　プラス＝左回り　umが右回り
+		int angleSpan = fireMaxAngle - fireMinAngle; // 角度　180とか1度　プラス＝左回り　umが右回り
 
 		SceneMgr.SfxPlay (fireSfx);
 
@@ -307,7 +307,7 @@ public class BarrageShooter : MonoBehaviour
 			for (int idx = 0; idx < mNum; idx++) {
 				// Centres the fan on fireAngle; e.g. a 90-degree span with 3 bullets gives -45, 0
 				// and +45.
-				float angleNum = middleAngle * ((float)idx/(float)(mNum-1) - 0.5f);
+				float angleNum = angleSpan * ((float)idx/(float)(mNum-1) - 0.5f);
 
 				Quaternion angle = guidedObj.transform.rotation * Quaternion.AngleAxis (fireAngle + angleNum, Vector3.forward);			// ThisObj
 				GameObject obj = SceneMgr.GetEffectCash().EnableBarrageCash ((launchPosition == null ? transform.position : launchPosition.transform.position), angle, transform.localScale );

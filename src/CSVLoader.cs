@@ -19,7 +19,7 @@ public class CSVLoader {
 
 		int lineCount = 0;
 		// Holds the widest row seen, as a column count. For example, two tabs on a line give 3.
-		int rowCont = 0;
+		int columnCount = 0;
 		csvDatas.Add( new List<string>() );
 		// Every row starts with one empty field, which characters are appended to until a tab
 		// starts the next field.
@@ -34,7 +34,7 @@ public class CSVLoader {
 			if( csv.text[i] == separater ){
 				csvDatas[lineCount].Add( string.Empty );
 				j++;
-				rowCont = Mathf.Max( rowCont, j+1 );
+				columnCount = Mathf.Max( columnCount, j+1 );
 				i++;
 			}
 			else if( csv.text[i] == '\r' ){
@@ -82,7 +82,7 @@ public class CSVLoader {
 
 		// A trailing newline leaves a final row with a single empty field. It is dropped because
 		// it is narrower than the widest row, or is that empty field in a file of one column.
-		if( csvDatas.Count>0 && ( csvDatas[csvDatas.Count-1].Count < rowCont || ( rowCont == 0 && csvDatas[csvDatas.Count-1][0] == string.Empty ) ) )
+		if( csvDatas.Count>0 && ( csvDatas[csvDatas.Count-1].Count < columnCount || ( columnCount == 0 && csvDatas[csvDatas.Count-1][0] == string.Empty ) ) )
 			csvDatas.Remove(csvDatas[csvDatas.Count-1]);
 		else
 			lineCount++;

@@ -73,7 +73,7 @@ public class Cannon : MonoBehaviour
     ///
     void Update()
     {
-        bool ch = false;
+        bool playerNear = false;
         //プレイヤーが近くにいるかどうかの判定
         if (this.monitorMode)
         {
@@ -81,11 +81,11 @@ public class Cannon : MonoBehaviour
             var cols = Physics.OverlapSphere(this.transform.position, this.monitorRadius, this.whatIsPlayer);
             if (cols.Length > 0)
             {
-                ch = true;
+                playerNear = true;
             }
         }
         // With monitoring on and no player near, the timer stops and a pending fire flag waits.
-        if (!this.monitorMode || ch)
+        if (!this.monitorMode || playerNear)
         {
             if (this.guidedCannon && this.playerCollider != null)
             {

@@ -27,11 +27,11 @@ public class CrashObject : MonoBehaviour
 		rgdbd = GetComponent<Rigidbody> ();
 
 		mapOfBounds = SceneMgr.GetBoundOfMap();
-		Vector2 pos = new Vector2 (Camera.main.orthographicSize * Camera.main.aspect, Camera.main.orthographicSize);
+		Vector2 mapPlus = new Vector2 (Camera.main.orthographicSize * Camera.main.aspect, Camera.main.orthographicSize);
 
 		// Stretches the map bounds vertically by one half-screen height at each end, so objects
 		// are only removed once well off-screen.
-		mapOfBounds.SetMinMax (new Vector3(mapOfBounds.min.x, mapOfBounds.min.y - pos.y, mapOfBounds.min.z), new Vector3(mapOfBounds.max.x, mapOfBounds.max.y + pos.y, mapOfBounds.max.z));
+		mapOfBounds.SetMinMax (new Vector3(mapOfBounds.min.x, mapOfBounds.min.y - mapPlus.y, mapOfBounds.min.z), new Vector3(mapOfBounds.max.x, mapOfBounds.max.y + mapPlus.y, mapOfBounds.max.z));
 		mapOfBounds.Expand (1.3f);
 	}
 

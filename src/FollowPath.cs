@@ -77,9 +77,9 @@ public class FollowPath : MonoBehaviour
 
 
     private float GetRotate( Vector3 collPos ) {
-        float dy = collPos.x - transform.position.x;
-        float dx = collPos.y - transform.position.y;
-        float rotateZ = Mathf.Atan2( dx, dy ) * Mathf.Rad2Deg;
+        float dx = collPos.x - transform.position.x;
+        float dy = collPos.y - transform.position.y;
+        float rotateZ = Mathf.Atan2( dy, dx ) * Mathf.Rad2Deg;
 
         float addAngle = rotateZ - 90.0f;
         return addAngle;
@@ -160,8 +160,8 @@ public class FollowPath : MonoBehaviour
 					currentPoint.MoveNext(); // and always leave the next one waiting
 
 					Vector3 nextResult = (currentPoint.Current as Transform).position;	// Current next position.
-					Vector3 currentPos = ((currentPoint.Current as Transform).position - result );
-                    if( automaticReleaseForHierarchy && currentPos.sqrMagnitude > 0.25f ) {
+					Vector3 toNext = ((currentPoint.Current as Transform).position - result );
+                    if( automaticReleaseForHierarchy && toNext.sqrMagnitude > 0.25f ) {
                         for( int i = transform.childCount - 1; i >= 0; i-- ) {
                             transform.GetChild(i).parent = null;
                         }

@@ -474,8 +474,8 @@ public class GameDB : MonoBehaviour
 	///Initialize key config.
 	/// </summary>
 	//-------------------------------------------------------------------------
-	public void resetKeyboard( out inputData id ) {
-		id = this.GetDefaultInputData();
+	public void resetKeyboard( out inputData data ) {
+		data = this.GetDefaultInputData();
 	}
 
     public void initGameData(bool resetMode)
@@ -890,9 +890,9 @@ public class GameDB : MonoBehaviour
             return;
         }
 
-		bool isConnect = this.checkCoin(coin.id, coin.type);
+		bool isCollected = this.checkCoin(coin.id, coin.type);
 
-		if (!isConnect) {
+		if (!isCollected) {
 			savData.coinData.Add( coin );
 		}
     }

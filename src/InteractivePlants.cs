@@ -3,11 +3,11 @@ using UnityEngine;
 public class InteractivePlants : MonoBehaviour {
 
 	public Animator animator;
-	Player3D plyaerScr;
+	Player3D playerScr;
 	// Use this for initialization
 	void Awake () 
 	{
-		plyaerScr = SceneMgr.GetPlayerScr();
+		playerScr = SceneMgr.GetPlayerScr();
 
 		// Stays disabled until a moving player walks through.
 		if(animator != null)
@@ -37,7 +37,7 @@ public class InteractivePlants : MonoBehaviour {
 		if (SceneMgr.IsPlayer(collision.gameObject) == true) 
 		{
 			// A standing player does not trigger the sway.
-			if(plyaerScr == null || (plyaerScr != null && plyaerScr.IsMoving() == false))
+			if(playerScr == null || (playerScr != null && playerScr.IsMoving() == false))
 				return;
 
 			animator.enabled = true;

@@ -242,22 +242,22 @@ public class MonsterAI : MonoBehaviour
 
           if (freezePositionX || freezePositionY || freezePositionZ)
           {
-            Vector3 orgPos = this.transform.position;
+            Vector3 prevPos = this.transform.position;
             // Moves along local up, which points at the target only when trackingMode turned it
             // that way; frozen axes are put back after.
             this.transform.Translate(Vector3.up * move);
             Vector3 nowPos = this.transform.position;
             if (freezePositionX)
             {
-              nowPos.x = orgPos.x;
+              nowPos.x = prevPos.x;
             }
             if (freezePositionY)
             {
-              nowPos.y = orgPos.y;
+              nowPos.y = prevPos.y;
             }
             if (freezePositionZ)
             {
-              nowPos.z = orgPos.z;
+              nowPos.z = prevPos.z;
             }
             this.transform.position = nowPos;
           }

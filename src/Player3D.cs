@@ -419,10 +419,10 @@ public class Player3D : MonoBehaviour
                             Transform grandChild = child.transform.GetChild(ii);
                             if (grandChild.gameObject.name == "Text")
                             {
-                                Text userTime = grandChild.gameObject.GetComponent<Text>();
-                                if (userTime != null)
+                                Text userGrade = grandChild.gameObject.GetComponent<Text>();
+                                if (userGrade != null)
                                 {
-                                    userTime.text = StartPoint.GetScoreString(sp.currentSec, sp.stageInfo.standardSec);
+                                    userGrade.text = StartPoint.GetScoreString(sp.currentSec, sp.stageInfo.standardSec);
                                 }
                                 break;
                             }
@@ -448,11 +448,11 @@ public class Player3D : MonoBehaviour
                     }
                     else if (child.name == "Retry")
                     {
-                        UnityEngine.UI.Button nextButton = child.GetComponent<Button>();
-                        if (nextButton != null)
+                        UnityEngine.UI.Button retryButton = child.GetComponent<Button>();
+                        if (retryButton != null)
                         {
-                            nextButton.onClick.RemoveAllListeners();
-                            nextButton.onClick.AddListener(() => RestartLevel());
+                            retryButton.onClick.RemoveAllListeners();
+                            retryButton.onClick.AddListener(() => RestartLevel());
                         }
                     }
                     else if (child.name == "Item")
@@ -1714,10 +1714,10 @@ public class Player3D : MonoBehaviour
         bool resetAccelForceForRightLeftKey = false;
         // Pressing away from the wall releases it only after the key has been held longer than
         // detachDelayOfWallRiding. This keeps a brief tap during a jump from dropping the wall.
-        bool wallAtctachingrKeyOn = (leftWallRiding && rightKeyOn && GetKeyDelay(rightOn) > detachDelayOfWallRiding) ||
+        bool wallDetachingKeyOn = (leftWallRiding && rightKeyOn && GetKeyDelay(rightOn) > detachDelayOfWallRiding) ||
                                     (!leftWallRiding && leftKeyOn && GetKeyDelay(leftOn) > detachDelayOfWallRiding);
         float hgtMagnitude = gravity * Time.deltaTime * Time.deltaTime;
-        if (wallRiding && isGrounded == false && jumpKeyDown == false && wallAtctachingrKeyOn)
+        if (wallRiding && isGrounded == false && jumpKeyDown == false && wallDetachingKeyOn)
         {
             leftJumpOnWallRiding = !leftWallRiding;
             wallAccel = wallForce;
@@ -1859,7 +1859,7 @@ public class Player3D : MonoBehaviour
         }
         if (wallRiding && (haveLeftWall == false && haveRightWall == false) == true)
         {
-            bool chk = true;
+            bool delayMode = true;
             if (disableWallRidingMode == false)
             {
                 // With no wall found, riding ends at once if the collider is gone or still enabled
@@ -1867,10 +1867,10 @@ public class Player3D : MonoBehaviour
                 // delayed detach is used.
                 if (colliderOfWallRiding == null || (colliderOfWallRiding.enabled && velocity.y > -hgtMagnitude))
                 {
-                    chk = false;
+                    delayMode = false;
                 }
             }
-            DisableWallRiding(true, chk);
+            DisableWallRiding(true, delayMode);
         }
 
     }
@@ -2136,9 +2136,9 @@ public class Player3D : MonoBehaviour
 
         // Set when the wall-ride animation is still showing but the player is no longer attached.
         // It switches to Falling or Jump visuals below.
-        bool checkDash = (currentAnimID == (int)eAnim.WallRiding && !attached && !disableWallRidingMode);
+        bool releasedFromWall = (currentAnimID == (int)eAnim.WallRiding && !attached && !disableWallRidingMode);
 
-        if (checkDash && velocity.y < 0)
+        if (releasedFromWall && velocity.y < 0)
         {
             animNum = eAnim.Falling;
             jump = false;
@@ -2241,7 +2241,7 @@ public class Player3D : MonoBehaviour
             animNum = eAnim.Stand;
         }
 
-        if (checkDash)
+        if (releasedFromWall)
         {
             if (jump || doubleJump)
             {
@@ -2387,10 +2387,10 @@ public class Player3D : MonoBehaviour
     }
     Vector3 GetInputMove()
     {
-        Vector3 num = Vector3.zero;
-        num.x = (Mathf.Abs(SceneMgr.Input().Move.X) <= ControllerMgr.deadZone) ? 0.0f : SceneMgr.Input().Move.X;
-        num.y = (Mathf.Abs(SceneMgr.Input().Move.Y) <= ControllerMgr.deadZone) ? 0.0f : SceneMgr.Input().Move.Y;
-        return num;
+        Vector3 move = Vector3.zero;
+        move.x = (Mathf.Abs(SceneMgr.Input().Move.X) <= ControllerMgr.deadZone) ? 0.0f : SceneMgr.Input().Move.X;
+        move.y = (Mathf.Abs(SceneMgr.Input().Move.Y) <= ControllerMgr.deadZone) ? 0.0f : SceneMgr.Input().Move.Y;
+        return move;
     }
 
     void UpdateAimAngle()
@@ -2548,13 +2548,13 @@ public class Player3D : MonoBehaviour
     {
 	    if ((int)daState == (int)dashAttackState.dashMode)
 	    {
-		    bool lerrpEnd = false;
+		    bool lerpEnd = false;
 		    // Clamping the time to aimMoveSec makes the last step land exactly on endAimPos,
 		    // however large the final frame is.
 		    if (aimMoveCurrSec > aimMoveSec)
 		    {
 			    aimMoveCurrSec = aimMoveSec;
-			    lerrpEnd = true;
+			    lerpEnd = true;
 		    }
 
 		    float lerpProgress = (aimMoveCurrSec  / aimMoveSec);
@@ -2572,7 +2572,7 @@ public class Player3D : MonoBehaviour
 		    if (aimCloneTick > cloneDelay)
 		    {
                 // No afterimage is spawned on the final frame if it barely moved.
-                if (lerrpEnd == false || distanceLerp.sqrMagnitude > 0.005f)
+                if (lerpEnd == false || distanceLerp.sqrMagnitude > 0.005f)
                 {
                     StartCoroutine(PlayerClone());
                     aimCloneTick = 0;
@@ -2637,7 +2637,7 @@ public class Player3D : MonoBehaviour
                 }
             }
 
-            if (lerrpEnd)
+            if (lerpEnd)
 		    {
 			    aimMoveCurrSec = 0;
 			    // aimMoveCurrSec is reused as the stay timer, so it must restart at 0 here.

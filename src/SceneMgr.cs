@@ -20,10 +20,10 @@ public static class SceneMgr
 
         public int layer;
 
-        public sInactvObj( ColorSelector colSel = null, int la = 0 )
+        public sInactvObj( ColorSelector colSel = null, int layer = 0 )
         {
             this.colorSelector = colSel;
-            this.layer         = la;
+            this.layer         = layer;
         }
     }
     
@@ -890,7 +890,7 @@ public static class SceneMgr
         //========================================================================
         allObjects = UnityEngine.Object.FindObjectsOfType( typeof( Transform ) ) as Transform[];
         bool first = true;
-        bool isState  = false;
+        bool hasBarrageShooter = false;
         for ( int i = 0 ; i < allObjects.Length; ++i ) {
             Transform obj = allObjects[i];
 
@@ -908,9 +908,9 @@ public static class SceneMgr
 
             // Note a BarrageShooter before the layer test, so a shooter on an ignored layer still
             // adds the vertical margin.
-            if ( !isState ){
+            if ( !hasBarrageShooter ){
                 if ( obj.GetComponent<BarrageShooter>() != null )
-                    isState = true;
+                    hasBarrageShooter = true;
             }
 
             // ignore defined LayerMask
@@ -960,7 +960,7 @@ public static class SceneMgr
 
         // When any object has a BarrageShooter, the map is stretched upward by four times the
         // camera's orthographic size, starting at the map centre, with a fixed depth of 50.
-        if ( isState ) {
+        if ( hasBarrageShooter ) {
             float camSizeY = Camera.main.orthographicSize*4.0f;
             Bounds bndsYmargin = new Bounds();
             bndsYmargin.center = new Vector3( bndsOfMap.center.x, bndsOfMap.center.y+camSizeY*0.5f, bndsOfMap.center.z );
@@ -1109,8 +1109,8 @@ public static class SceneMgr
                 // The button whose color matches the chosen color is raised 15 units above the
                 // original Y; every other button goes back to the original Y. colorRTMs must be at
                 // least as long as colorBtns.
-                float col = orgColorBtnY + ( ( colorBtns[ i ].color == applyColor ) ? 15.0f : 0.0f );
-                colorRTMs[ i ].anchoredPosition = new Vector2( colorRTMs[ i ].anchoredPosition.x, col );
+                float btnY = orgColorBtnY + ( ( colorBtns[ i ].color == applyColor ) ? 15.0f : 0.0f );
+                colorRTMs[ i ].anchoredPosition = new Vector2( colorRTMs[ i ].anchoredPosition.x, btnY );
             }
         }
     }
@@ -1314,17 +1314,17 @@ public static class SceneMgr
     {
         if ( gameDB == null ){ return string.Empty; }
 
-        int text = -1;
+        int index = -1;
         for ( int i = 0 ; i < infoPak.textInfo.Count; ++i ){
             if ( infoPak.textInfo[ i ].textID == id ){
-                text = i;
+                index = i;
                 break;
             }
         }
-        if ( text < 0 ) {
+        if ( index < 0 ) {
             return string.Empty;
         }
-        TextInfo info = infoPak.textInfo[text];
+        TextInfo info = infoPak.textInfo[index];
         // Unity language IDs not in langMap map to game language 0, which is English.
         int lang      = GetGameLangID( unityLangID );
 
@@ -1335,17 +1335,17 @@ public static class SceneMgr
     {
         if ( gameDB == null ){ return string.Empty; }
 
-        int text = -1;
+        int index = -1;
         for ( int i = 0 ; i < infoPak.textInfo.Count; ++i ){
             if ( infoPak.textInfo[ i ].textID == id ){
-                text = i;
+                index = i;
                 break;
             }
         }
-        if ( text < 0 ) {
+        if ( index < 0 ) {
             return string.Empty;
         }
-        TextInfo info = infoPak.textInfo[text];        
+        TextInfo info = infoPak.textInfo[index];        
         int lang   = gameDB.savData.options.language;
         // A negative saved language means the system language is used.
         if ( lang < 0 ){

@@ -18,12 +18,12 @@ namespace XInputDotNetPure
 			// The buffer is sized for RawState and freed once the struct is copied out, so nothing
 			// stays allocated between calls.
 			IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(GamePadState.RawState)));
-			uint deviceName = Imports.XInputGamePadGetState((uint)playerIndex, ptr);
+			uint result = Imports.XInputGamePadGetState((uint)playerIndex, ptr);
 			GamePadState.RawState rawState = (GamePadState.RawState)Marshal.PtrToStructure(ptr, typeof(GamePadState.RawState));
 			Marshal.FreeHGlobal(ptr);
 			// The pad counts as connected only when the native call returns zero.
 			return new GamePadState(
-					deviceName == 0u,
+					result == 0u,
 					rawState
 				);
 		}
