@@ -333,7 +333,7 @@ public class BarrageShooter : MonoBehaviour
 	{
 		if (overtakingMode == true) {
 			// Later shots in a burst go faster, so they can catch up with earlier ones.
-			return fireSpeed + ((float)fireTermCnt * overtakingSpeed);
+			return fireSpeed + (fireTermCnt * overtakingSpeed);
 		} else {
 			return fireSpeed;
 		}

@@ -143,7 +143,7 @@ public class CannonBall : MonoBehaviour
         if (SceneMgr.IsBarrColliderOfPlayer(collision.gameObject))
         {
             Player3D player = SceneMgr.GetPlayerScr();
-            if (player != null && player != null && !player.IsDead())
+            if (player != null && !player.IsDead())
             {
                 player.Dead();
             }

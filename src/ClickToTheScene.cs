@@ -192,8 +192,6 @@ public class ClickToTheScene : MonoBehaviour {
 						}
 						else if(childObj.name == "Stage") {
 							if (stageInfo.unlockStageName != null && stageInfo.unlockStageName.Length > 0) {
-								// totalClearCnt is read but not used below.
-								int totalClearCnt = gameDB.GetClearStageCnt ( currentStageHashCode );
 								bool unlockStatus = SceneMgr.CheckUnlockedStage (stageInfo.stageHashCode);
 
 								Text text = childObj.GetComponent<Text>();

@@ -52,11 +52,7 @@ public class FinalSwitch : MonoBehaviour
 
                     if( scr != null ) {
                         if( saveMode && startPoint != null ) {
-							bool isGetMyBestTime = false;
-
-							if( startPoint != null ) {
-								isGetMyBestTime = startPoint.UpdateScore();
-							}
+							startPoint.UpdateScore();
 							// [Vibration] Save state of goal.
 							StartCoroutine( ControllerMgr.SetVibration( 0, 0.25f, 0.25f, 0.25f, 0.0f, 0.0f) );
                         }

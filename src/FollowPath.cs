@@ -81,8 +81,7 @@ public class FollowPath : MonoBehaviour
         float dy = collPos.y - transform.position.y;
         float rotateZ = Mathf.Atan2( dy, dx ) * Mathf.Rad2Deg;
 
-        float addAngle = rotateZ - 90.0f;
-        return addAngle;
+        return rotateZ - 90.0f;
     }
 
     void FlipX( bool bRight ) {

@@ -203,8 +203,8 @@ public class GameDB : MonoBehaviour
 
 		if( Application.systemLanguage == SystemLanguage.French ) {
 			result.up		= Key.Z;
-			result.down		= Key.S
-;			result.left		= Key.Q;
+			result.down		= Key.S;
+			result.left		= Key.Q;
 			result.right	= Key.D;
 			result.color1	= Key.W;
 			result.color2	= Key.X;

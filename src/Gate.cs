@@ -32,7 +32,7 @@ public class Gate : MonoBehaviour {
 	{
 		if(helper != null)
 		{
-			keyHelper = GameObject.Instantiate(helper) as GameObject;
+			keyHelper = GameObject.Instantiate(helper);
 			keyHelper.transform.parent = transform;
 
 			float height = 0f;

@@ -314,8 +314,8 @@ public class Player3D : MonoBehaviour
             whatIsDynamicObjs = coreValues.whatIsDynamicObjs;
         }
         
-        keys = new int[(int)backDown + 1];
-        keyDelays = new float[(int)backDown + 1];
+        keys = new int[backDown + 1];
+        keyDelays = new float[backDown + 1];
 
     }
     private void Start()
@@ -2217,7 +2217,7 @@ public class Player3D : MonoBehaviour
             }
             else
             {
-                GameObject effClone = (GameObject)Instantiate(jumpEffectPrefab, (transform.position + offset), q);
+                GameObject effClone = Instantiate(jumpEffectPrefab, (transform.position + offset), q);
                 if (transform.localScale.x < 0)
                 {
                     effClone.transform.localScale = new Vector3(-effClone.transform.localScale.x, effClone.transform.localScale.y, effClone.transform.localScale.z);
@@ -2546,7 +2546,7 @@ public class Player3D : MonoBehaviour
     /// </summary>
     void DashAttackState()
     {
-	    if ((int)daState == (int)dashAttackState.dashMode)
+	    if (daState == dashAttackState.dashMode)
 	    {
 		    bool lerpEnd = false;
 		    // Clamping the time to aimMoveSec makes the last step land exactly on endAimPos,
