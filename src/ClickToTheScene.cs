@@ -186,7 +186,7 @@ public class ClickToTheScene : MonoBehaviour {
 							{
 								if( stageInfo.unlockItemNum > 0 ) {
 									// The player's collected hats over the total from stage info.
-									text.text = SceneMgr.GetCoinCntByType(0) + "/" + stageInfo.unlockItemNum;
+									text.text = SceneMgr.GetCoinCntByType(GameDB.normalType) + "/" + stageInfo.unlockItemNum;
 								}
 							}
 						}

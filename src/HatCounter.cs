@@ -17,7 +17,7 @@ public class HatCounter : MonoBehaviour {
 		// exist.
 		if(textUI != null && SceneMgr.GetGameDB() != null && ac != null)
 		{
-			int cnt = SceneMgr.GetGameDB().getCoinCnt(0);
+			int cnt = SceneMgr.GetGameDB().getCoinCnt(GameDB.normalType);
 			textUI.text = cnt.ToString();
 		}
 	}

@@ -1234,28 +1234,28 @@ public static class SceneMgr
 
         // gameID must match GameLanguage order; unityID must match the SystemLanguage values
         // listed above.
-        lmap.gameID  = 0;
-        lmap.unityID = 10;
+        lmap.gameID  = ( int )GameLanguage.English;
+        lmap.unityID = ( int )SystemLanguage.English;
         infoPak.langMap.Add( lmap );
 
-        lmap.gameID  = 1;
-        lmap.unityID = 14;
+        lmap.gameID  = ( int )GameLanguage.French;
+        lmap.unityID = ( int )SystemLanguage.French;
         infoPak.langMap.Add( lmap );
 
-        lmap.gameID  = 2;
-        lmap.unityID = 15;
+        lmap.gameID  = ( int )GameLanguage.German;
+        lmap.unityID = ( int )SystemLanguage.German;
         infoPak.langMap.Add( lmap );
 
-        lmap.gameID  = 3;
-        lmap.unityID = 21;
+        lmap.gameID  = ( int )GameLanguage.Italian;
+        lmap.unityID = ( int )SystemLanguage.Italian;
         infoPak.langMap.Add( lmap );
 
-        lmap.gameID  = 4;
-        lmap.unityID = 22;
+        lmap.gameID  = ( int )GameLanguage.Japanese;
+        lmap.unityID = ( int )SystemLanguage.Japanese;
         infoPak.langMap.Add( lmap );
 
-        lmap.gameID  = 5;
-        lmap.unityID = 34;
+        lmap.gameID  = ( int )GameLanguage.Spanish;
+        lmap.unityID = ( int )SystemLanguage.Spanish;
         infoPak.langMap.Add( lmap );
 
         //----------------------------------------------
@@ -1522,7 +1522,7 @@ public static class SceneMgr
 
         // A stage is open once the hats held reach its unlockItemNum, and then when it names no
         // unlock stage or its named unlock stage is cleared.
-        if ( GetCoinCntByType( 0 ) < stinfo.unlockItemNum ){
+        if ( GetCoinCntByType( GameDB.normalType ) < stinfo.unlockItemNum ){
             return false;
         }
 
@@ -1554,9 +1554,9 @@ public static class SceneMgr
                 }
 
                 // A negative unlockCoinID means no coin is needed; otherwise the chapter also
-                // needs that coin of type 1.
+                // needs that key coin.
                 if ( infoPak.chapterInfo[ i ].unlockCoinID >= 0 ){
-                    if ( !IsKeepTheCoin( infoPak.chapterInfo[ i ].unlockCoinID, 1 ) ){
+                    if ( !IsKeepTheCoin( infoPak.chapterInfo[ i ].unlockCoinID, GameDB.keyType ) ){
                         isOpen = false;
                     }
                 }

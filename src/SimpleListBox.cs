@@ -54,7 +54,7 @@ public class SimpleListBox : MonoBehaviour {
 				listIndex = gameDB.savData.options.language;
 			} else if (listIndex < 0) { //none
 				// Last resort, used when neither the saved value nor the system language matched.
-				listIndex = SceneMgr.GetGameLangID (10); //English						
+				listIndex = SceneMgr.GetGameLangID ((int)SystemLanguage.English);						
 			} 
 		} else if(listPreset == preset.resolution) {
 			// With no reported resolutions, listText stays as set in the inspector.
