@@ -1,4 +1,4 @@
-// Job 9: achievements, their popup queue, the achievements screen and the Steam stand-in.
+// Achievements, their popup queue, the achievements screen and the Steam stand-in.
 using Steamworks;
 using UnityEngine;
 using UnityEngine.UI;

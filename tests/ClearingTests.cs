@@ -1,4 +1,4 @@
-// Job 8: coins, gates, the clear menu, best times and ranks, the final switch.
+// Coins, gates, the clear menu, best times and ranks, the final switch.
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

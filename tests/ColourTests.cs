@@ -1,4 +1,4 @@
-// Job 7: colour switching (ColorSwitch, ColorSelector, SceneMgr.ApplyObjsByTheColor).
+// Colour switching (ColorSwitch, ColorSelector, SceneMgr.ApplyObjsByTheColor).
 using UnityEngine;
 using Xunit;
 

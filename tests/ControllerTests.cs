@@ -1,4 +1,4 @@
-// Job 12: pads, devices, vibration and the prompts and examples that read them.
+// Pads, devices, vibration and the prompts and examples that read them.
 using InControl;
 using UnityEngine;
 using XInputDotNetPure;

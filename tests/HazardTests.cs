@@ -1,4 +1,4 @@
-// Job 11: enemies and hazards of the second stage.
+// Enemies and hazards of the second stage.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Job 5: key setup (ControllerPopup) and key names in prompts.
+// Key setup (ControllerPopup) and key names in prompts.
 using InControl;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-// Job 3: menus, loader, fades and unlocks.
+// Menus, loader, fades and unlocks.
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

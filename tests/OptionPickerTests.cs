@@ -1,4 +1,4 @@
-// Job 4: the option pickers (SimpleListBox presets).
+// The option pickers (SimpleListBox presets).
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

@@ -1,4 +1,4 @@
-// Job 6: playing a stage with Player3D; the jump, dash and death rules.
+// Playing a stage with Player3D; the jump, dash and death rules.
 using System.IO;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Job 1: boot and save data (GameDB), and the save and key file rules.
+// Boot and save data (GameDB), and the save and key file rules.
 using System.IO;
 using InControl;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Job 10: music per chapter, BGMSelector, sound effects and volumes.
+// Music per chapter, BGMSelector, sound effects and volumes.
 using UnityEngine;
 using Xunit;
 

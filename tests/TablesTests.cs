@@ -1,4 +1,4 @@
-// Job 2: tables, the info pak and texts per language; the CSV reader's rules.
+// Tables, the info pak and texts per language; the CSV reader's rules.
 using System;
 using System.Collections.Generic;
 using System.IO;
