@@ -79,7 +79,7 @@ public class TablesTests
 	}
 
 	[Fact]
-	public void TheReaderSplitsOnTabsKeepsQuotedTabsAndQuotesAndDropsTheHeader()
+	public async System.Threading.Tasks.Task TheReaderSplitsOnTabsKeepsQuotedTabsAndQuotesAndDropsTheHeader()
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "cs2-csv-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
@@ -88,9 +88,8 @@ public class TablesTests
 		Resources.folder = dir;
 		try
 		{
-			List<List<string>> rows = null;
 			// A quote closed before an ordinary character once left the reader spinning.
-			Assert.True(System.Threading.Tasks.Task.Run(() => rows = CSVLoader.ReadEx("t", true)).Wait(5000));
+			List<List<string>> rows = await System.Threading.Tasks.Task.Run(() => CSVLoader.ReadEx("t", true)).WaitAsync(TimeSpan.FromSeconds(5));
 			Assert.Equal(3, rows.Count);
 			Assert.Equal(new[] { "1", "a\tb" }, rows[0]);
 			Assert.Equal(new[] { "2", "say \"hi\"" }, rows[1]);
