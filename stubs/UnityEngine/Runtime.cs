@@ -119,7 +119,8 @@ namespace UnityEngine
 			new Resolution { width = 1920, height = 1080, refreshRate = 60 },
 		};
 		public static Resolution[] resolutions { get { return (Resolution[])modes.Clone(); } }
-		public static Resolution currentResolution { get; private set; }
+		/// <summary>The monitor's mode, which a window of another size leaves as it is.</summary>
+		public static Resolution currentResolution { get { return modes[modes.Length - 1]; } }
 		public static int width { get; private set; }
 		public static int height { get; private set; }
 		public static bool fullScreen;
@@ -132,7 +133,6 @@ namespace UnityEngine
 		/// <summary>The display as a program finds it when it starts: the window size set last, else 1280 x 720.</summary>
 		internal static void Reset()
 		{
-			currentResolution = modes[modes.Length - 1];
 			width = 1280;
 			height = 720;
 			fullScreen = false;
@@ -155,7 +155,6 @@ namespace UnityEngine
 			width = w;
 			height = h;
 			fullScreen = full;
-			currentResolution = new Resolution { width = w, height = h, refreshRate = currentResolution.refreshRate };
 		}
 	}
 
